@@ -1,0 +1,9 @@
+namespace Daldevel.AMT
+{
+    public interface IAuthenticator
+    {
+        string Method { get; }
+
+        bool Authenticate();
+    }
+}

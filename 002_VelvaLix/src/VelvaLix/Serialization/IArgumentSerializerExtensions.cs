@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace VelvaLix.Serialization
+{
+	internal static class IArgumentSerializerExtensions
+	{
+		public static byte[] SerializeCallIn(this IArgumentSerializer serializer, MethodInfo method, object[] parameters)
+		{
+			return serializer.Serialize(GetParameterValues(method, parameters, false));
+		}
+
+		public static void DeserializeCallIn(this IArgumentSerializer serializer, MethodInfo method, byte[] data, object[] parameters)
+		{
+			SetParameterValues(method, parameters, serializer.Deserialize(data), false);
+		}
+
+		public static byte[] SerializeCallOut(this IArgumentSerializer serializer, MethodInfo method, object result, object[] parameters)
+		{
+			BetterTypeInfo returnTypeInfo = new BetterTypeInfo(method.ReturnType);
+
+			if (returnTypeInfo.IsAwaitable)
+			{
+				result = ((dynamic)result).Result;
+			}
+
+			return serializer.Serialize(result.Join(GetParameterValues(method, parameters, true)));
+		}
+
+		public static object DeserializeCallOut(this IArgumentSerializer serializer, MethodInfo method, byte[] data, object[] parameters)
+		{
+			object[] outValues = serializer.Deserialize(data);
+
+			if (outValues != null)
+			{
+				SetParameterValues(method, parameters, outValues.SubArray(1), true);
+			}
+
+			return outValues != null ? outValues[0] : null;
+		}
+
+		private static object[] GetParameterValues(MethodInfo method, object[] parameters, bool outParameters)
+		{
+			BetterTypeInfo[] betterParameters = method.GetBetterParameters();
+			List<object> outObjects = new List<object>();
+
+			for (int i = 0; i < betterParameters.Length; i++)
+			{
+				BetterTypeInfo p = betterParameters[i];
+				if ((p.IsOut && outParameters) || (!p.IsOut && !outParameters))
+				{
+					outObjects.Add(parameters[i]);
+				}
+			}
+
+			return outObjects.ToArray();
+		}
+
+		private static void SetParameterValues(MethodInfo method, object[] parameters, object[] newParameters, bool outParameters)
+		{
+			BetterTypeInfo[] betterParameters = method.GetBetterParameters();
+			int outIndex = 0;
+
+			for (int i = 0; i < betterParameters.Length; i++)
+			{
+				BetterTypeInfo p = betterParameters[i];
+				bool @out = p.IsRef | p.IsOut;
+				if ((@out && outParameters) || (!@out && !outParameters))
+				{
+					parameters[i] = newParameters[outIndex++];
+				}
+			}
+		}
+	}
+}

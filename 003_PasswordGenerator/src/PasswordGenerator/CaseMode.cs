@@ -1,0 +1,7 @@
+namespace PasswordGenerator
+{
+	public enum CaseMode
+	{
+		LowerCase, UpperCase, MixedCase, RandomCase, RandomMixedCase
+	}
+}

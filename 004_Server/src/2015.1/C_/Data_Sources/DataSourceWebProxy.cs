@@ -1,0 +1,453 @@
+using System;
+using System.Collections.Generic;
+using System.DirectoryServices;
+using System.Linq;
+using System.Text;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using Newtonsoft.Json;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.Utils;
+using System.Windows.Forms;
+using System.Net;
+using System.Threading;
+using System.Security.Cryptography.X509Certificates;
+using System.Data.SqlClient;
+
+namespace App.RemoteConnections
+{
+	public sealed partial class DataSourceWebProxy : DataSourceProxyBase
+	{
+		private T TryToCatchErrors<T>(ResultDelegate<T> func) where T : BaseResultEntity
+		{
+			if (IsCancelled)
+			{
+				return null;
+			}
+			string error = "Error getting remote value";
+			if(MessageFormatter.LogWhenErrorIsCatched)
+			{
+				error += string.Format("(Invoke : {0})", ReflectionUtils.ExtractDelegateMethodName(func));	
+			}
+
+			using (MessageFormatter.Start(error, true, ProfilerLevel.Minimal))
+			{
+				try
+				{
+					T result = func();
+					if(result == null)
+					{
+						return null;
+					}
+
+					if (cda6a8a931c1cc8c93212d024022752d1)
+					{
+						if (result.Result == SaveResult.UserNotLogged)
+						{
+                            DataSource.IsLogged = false;
+							return DoOnFalse(func, error);
+						}
+					}
+
+					if(result.ErrorMessage == "SQLServerError")
+					{
+						if (!cda6a8a931c1cc8c93212d024022752d1)
+						{
+                            bool show = AppContext.UserNotifier.GetValue(ConnectionErrorMessages.DaldevelServerWebApiRequirement, false);
+							throw new CriticalException();
+						}
+						else
+						{
+							return DoOnFalse(func, error);
+						}
+					}
+					return result;
+				}
+				catch (AbortException)
+				{
+					throw;
+				}
+				catch (CriticalException)
+				{
+					throw;
+				}
+				catch (WebException e)
+				{
+                    ConnectionNotifier.LogError(e, true);
+					return DoOnFalse(func, error);
+				}
+				catch (Exception e)
+				{
+					if (!IsCancelled)
+					{
+                        ConnectionNotifier.LogError(e, true);
+					}
+					System.Threading.Thread.Sleep(300);
+				}
+
+				if(IsCancelled)
+				{
+		             return null;
+				}
+
+				try
+				{
+					return DoOnFalse(func, error);	
+				}
+				catch (AbortException)
+				{
+					throw;
+				}
+				catch (CriticalException)
+				{
+					throw;
+				}
+				catch(Exception e)
+				{
+                    bool act = AppContext.ExceptionLogger.ProcessException(e);
+					return null;
+				}
+			}
+		}
+
+        private T TryToCatchErrorsAndGetData<T>(ResultDelegate<InfoDataEntity<T>> func)
+        {
+            var result = this.TryToCatchErrors(func);
+            if (result == null)
+            {
+                this.AnalyseCatchErrorResult(func);
+
+                return default(T);
+            }
+
+            return result.Data;
+        }
+
+        private T[] TryToCatchErrorsAndGetData<T>(ResultDelegate<InfoMultipleDataEntity<T>> func)
+        {
+            var result = this.TryToCatchErrors(func);
+            if (result == null)
+            {
+                this.AnalyseCatchErrorResult(func);
+                return new T[0];
+            }
+
+            return result.Data;
+        }
+
+        private SaveResult TryToCatchErrorsAndGetResult<T>(ResultDelegate<T> func) where T : BaseResultEntity
+        {
+            var result = this.TryToCatchErrors(func);
+            if (result == null)
+            {
+                this.AnalyseCatchErrorResult(func);
+                return SaveResult.Error;
+            }
+
+            return result.Result;
+        }
+
+        private void AnalyseCatchErrorResult<T>(ResultDelegate<T> func) where T : BaseResultEntity
+        {
+            string error = "Error getting remote value";
+            
+            if (MessageFormatter.LogWhenErrorIsCatched)
+            {
+                error += string.Format("(Invoke : {0})", ReflectionUtils.ExtractDelegateMethodName(func));	
+            }
+
+            ConnectionNotifier.LogError(string.Format("Analyse catch error result {0}", error));
+        }
+
+        private T DoOnFalse<T> (ResultDelegate<T> func, string error)  where T : BaseResultEntity
+		{
+			Thread.Sleep(300);
+			Application.DoEvents();
+			DataSource.Logoff(false);
+
+			using (MessageFormatter.Start(error + " On second try after relog", true, ProfilerLevel.Minimal))
+			{
+				T result = func();
+				
+				if(result == null)
+				{
+					return null;
+				}
+
+				if (result.Result == SaveResult.UserNotLogged)
+				{
+					throw new CriticalException();
+				}
+
+				return result;
+			}
+		}
+
+		private InfoDataEntity<bool> CallBackupNow()
+		{
+			c47d7d7b5e1cbd6892c95fb0bd7fbb239.BackupNow();
+			return null;
+		}
+
+		private InfoDataEntity<string[]> CallGenerateAlternateBackupCodes()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GenerateAlternateBackupCodes();
+		}
+
+		private InfoDataEntity<bool> CallGenerateSendAlternateEmailValidationCode()
+		{
+			return webClient.GenerateSendAlternateEmailValidationCode();
+		}
+
+		private InfoDataEntity<AccountInfoEntity> CallGetAccountInfo()
+		{
+			return webClient.GetAccountInfo();
+		}
+
+		private InfoDataEntity<BackupJobEntity> CallGetBackupJob()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetBackupJob();
+		}
+
+		private InfoDataEntity<string> CallGetConnectionCacheID()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetConnectionCacheID();
+		}
+
+		private InfoDataEntity<string> CallGetConnectionOverridesHash()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetConnectionOverridesHash();
+		}
+
+		private InfoDataEntity<DataSourceInfoEntity> CallGetDataSourceInfo()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetDataSourceInfo();
+		}
+
+		private InfoMultipleDataEntity<DataSourceSettingHistoryEntity> CallGetDataSourceSettingHistories()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetDataSourceSettingHistories();
+		}
+
+		private InfoDataEntity<DuoSettingsEntity> CallGetDuoSettings()
+		{
+			return webClient.GetDuoSettings();
+		}
+
+		private InfoDataEntity<bool> CallGetForcePublicIPValidation()
+		{
+			return webClient.GetForcePublicIPValidation();
+		}
+
+		private InfoMultipleDataEntity<GroupInfoEntity> CallGetGroupInfos()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetGroupInfos();
+		}
+
+		private InfoMultipleDataEntity<string> CallGetGroupNames()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetGroupNames();
+		}
+
+		private InfoMultipleDataEntity<ConnectionHistoryEntity> CallGetHistoryDeleted()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetHistoryDeleted();
+		}
+
+		private InfoMultipleDataEntity<string> CallGetLoggedUserNames()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetLoggedUserNames();
+		}
+
+		private InfoMultipleDataEntity<string> CallGetLogProfilers()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetLogProfilers();
+		}
+
+		private InfoMultipleDataEntity<string> CallGetMachineNames()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetMachineNames();
+		}
+
+		private InfoMultipleDataEntity<ConnectionLogEntity> CallGetOpenedConnections()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetOpenedCOnnections();
+		}
+
+		private InfoDataEntity<string> CallGetPersonnalConnectionCacheID()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetPersonnalConnectionCacheID();
+		}
+
+		private InfoDataEntity<string> CallGetPersonnalConnections()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetPersonnalConnections();
+		}
+
+		private InfoMultipleDataEntity<RepositoryEntity> CallGetRepositories()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetRepositories();
+		}
+
+		private InfoMultipleDataEntity<RoleInfoEntity> CallGetRoleInfos()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetRoleInfos();
+		}
+
+		private InfoMultipleDataEntity<RoleEntity> CallGetRoles()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetRoles();
+		}
+
+		private InfoMultipleDataEntity<byte[]> CallGetServerVersions()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetServerVersions();
+		}
+
+		private InfoMultipleDataEntity<RemoteCommandDefinition> CallGetRemoteCommandDefinitions()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetRemoteCommandDefinitions();
+		}
+
+		private InfoMultipleDataEntity<TwoFactorAuthenticationType> CallGetTwoFactorAvailable()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetTwoFactorAvailable();
+		}
+
+		private InfoMultipleDataEntity<TwoFactorAuthenticationType> CallGetTwoFactorSupportedType()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetTwoFactorSupportedType();
+		}
+
+		private InfoMultipleDataEntity<UserInfoEntity> CallGetUserInfos()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetUserInfos();
+		}
+
+		private InfoMultipleDataEntity<string> CallGetUserNames()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetUserNames();
+		}
+
+		private InfoMultipleDataEntity<UserEntity> CallGetUsers()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetUsers();
+		}
+
+		private InfoMultipleDataEntity<string> CallGetUsersLocked()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetUsersLocked();
+		}
+
+		private InfoDataEntity<bool> CallKeepAlive()
+		{
+			c47d7d7b5e1cbd6892c95fb0bd7fbb239.KeepAlive();
+			return null;
+		}
+
+		private InfoMultipleDataEntity<ServerUserType> CallSupportedServerUserTypes()
+		{
+			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.SupportedServerUserTypes();
+		}
+
+		#region Logger
+		private static void LogError(string message)
+		{
+			AppContext.Profiler.Log(LocalizedStrings.GetString(569643) + message, ProfilerLevel.Error);
+		}
+
+		#endregion Logger
+
+		private sealed class LogSaveClosure
+		{
+			internal RDMOLogEntry LogEntry;
+			internal DataSourceWebProxy Owner;
+
+			internal SaveInfoEntity SaveLogEntry()
+			{
+				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.AddLogEntry(LogEntry.ToLogEntryEntity());
+			}
+		}
+
+		private sealed class UserSaveClosure
+		{
+			internal UserEntity User;
+			internal string Password;
+			internal DataSourceWebProxy Owner;
+
+			internal SaveInfoEntity SaveUser()
+			{
+				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.AddUser(User, Password);
+			}
+		}
+
+		private sealed class UserInfoSaveClosure
+		{
+			internal RDMOUserInfo UserInfo;
+			internal string Password;
+			internal DataSourceWebProxy Owner;
+
+			internal SaveInfoEntity SaveUserInfo()
+			{
+				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.AddUserInfo(UserInfo.ToUserInfoEntity(), Password);
+			}
+		}
+
+		private sealed class PasswordChangeClosure
+		{
+			internal string OldPassword;
+			internal string NewPassword;
+			internal DataSourceWebProxy Owner;
+
+			internal SaveInfoEntity SaveNewPassword()
+			{
+				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.ChangePassword(OldPassword, NewPassword);
+			}
+		}
+
+		private sealed class SecurityProviderClosure
+		{
+			internal List<ConnectionInfoEntity> Connections;
+			internal RDMODataSourceSettings SecuritySettings;
+			internal DataSourceWebProxy Owner;
+
+			internal SaveInfoEntity SaveSecurityProvider()
+			{
+				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.ChangeSecurityProvider(Connections.ToArray(), SecuritySettings.ToDataSourceSettingsEntity());
+			}
+		}
+
+		private sealed class AttachmentDeleteClosure
+		{
+			internal RDMOAttachmentItem Attachment;
+			internal DataSourceWebProxy Owner;
+
+			internal DeleteInfoEntity DeleteAttachmentItem()
+			{
+				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.DeleteAttachment(((AttachmentItemEntity)Attachment).ToAttachmentItem());
+			}
+		}
+
+		private sealed class ConnectionDeleteClosure
+		{
+			internal Connection Connection;
+			internal DataSourceWebProxy Owner;
+
+			internal DeleteInfoEntity DeleteConnectionItem()
+			{
+				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.DeleteConnection(Connection.ID.ToString());
+			}
+		}
+
+		private sealed class HistoryDeleteClosure
+		{
+			internal int HistoryId;
+			internal DataSourceWebProxy Owner;
+
+			internal DeleteInfoEntity DeleteHistoryItem()
+			{
+				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.DeleteDataSourceSettingHistory(HistoryId);
+			}
+		}
+	}
+}

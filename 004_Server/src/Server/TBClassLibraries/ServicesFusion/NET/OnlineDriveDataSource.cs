@@ -1,0 +1,6 @@
+namespace App.RemoteConnections
+{
+    public class OnlineDriveDataSource : Daldevel.RemoteDesktopManager.Business.DataSources.DaldevelOnlineDriveConnectionDataSource
+    {
+    }
+}

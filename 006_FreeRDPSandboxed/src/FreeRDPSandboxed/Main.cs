@@ -1,0 +1,23 @@
+using System;
+
+using MonoMac.Foundation;
+using MonoMac.AppKit;
+using MonoMac.ObjCRuntime;
+using System.Diagnostics;
+
+namespace FreeRDPSandboxed
+{
+	class MainClass
+	{
+		static void Main (string[] args)
+		{
+			try {
+				MonoMac.AppKit.NSApplication.Init ();
+				NSApplication.Main (args);
+			} catch (Exception) {
+				Process current = Process.GetCurrentProcess ();
+				current.CloseMainWindow ();
+			}
+		}
+	}
+}

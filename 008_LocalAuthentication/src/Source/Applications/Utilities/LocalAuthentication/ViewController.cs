@@ -1,0 +1,34 @@
+using System;
+using AppKit;
+using Foundation;
+
+namespace LocalAuthenticationUtility
+{
+	[Register ("ViewController")]
+	public class ViewController : NSViewController
+	{
+        public ViewController(IntPtr handle) : base(handle)
+        {
+            
+        }
+
+		public override void ViewDidLoad ()
+		{
+			base.ViewDidLoad ();
+
+		}
+
+		public override NSObject RepresentedObject {
+			get {
+				return base.RepresentedObject;
+			}
+			set {
+				base.RepresentedObject = value;
+			}
+		}
+
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}
