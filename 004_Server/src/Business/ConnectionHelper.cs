@@ -345,7 +345,7 @@ namespace App.RemoteConnections
 					//use the serial from the data source, we have access to more features,
 					AppSettings.Defaults.RegistrationSerial = Settings.Serial;
 
-					if (AppSettings.Defaults.RegistrationName == LocalizedStrings.Key(7178)) //nfr
+					if (AppSettings.Defaults.RegistrationName == LocalizedStrings.GetString(7178)) //nfr
 					{
 						AppSettings.Defaults.RegistrationName = string.Empty;
 					}

@@ -459,7 +459,7 @@ namespace App.RemoteConnections
         {
             if (IsSourceReachable(dataSource))
             {
-                using (ProfilerScope.Profile(ResourceStrings.Get(7412), true, ProfilerLevel.Normal))
+                using (ProfilerScope.Profile(LocalizedStrings.GetString(7412), true, ProfilerLevel.Normal))
                 {
                     OverrideHelper.SecurityOverrides = dataSource.Security.GetOverrides();
                     connectionCache.Connections.ForEach(AttachConnection);

@@ -23,7 +23,7 @@ namespace App.RemoteConnections
             }
             if (monitor == null)
             {
-                ErrorLogger.Log(ResourceStrings.GetString(6899));
+                ErrorLogger.Log(LocalizedStrings.GetString(6899));
                 monitor = DataSourceManager.GetDataSource(connection.DataSourceID);
             }
 
@@ -112,7 +112,7 @@ namespace App.RemoteConnections
                     {
                         if (ExpirationChecker.IsConnectionHasSession(connection))
                         {
-                            connection.Status = ResourceStrings.GetString(6573);
+                            connection.Status = LocalizedStrings.GetString(6573);
                         }
                     }
 
@@ -301,7 +301,7 @@ namespace App.RemoteConnections
         {
             if (LocalDataSource.IsOfflineMode && !addmetaInfoToChildNotDirectory)
             {
-                ErrorLogger.Log(ResourceStrings.GetString(7029));
+                ErrorLogger.Log(LocalizedStrings.GetString(7029));
             }
 
             try
@@ -372,7 +372,7 @@ namespace App.RemoteConnections
 
         private static string StripSuffix(string value)
         {
-            string separator = ResourceStrings.GetString(99);
+            string separator = LocalizedStrings.GetString(99);
             if (String.IsNullOrEmpty(value) || !value.Contains(separator))
             {
                 return value;
@@ -389,7 +389,7 @@ namespace App.RemoteConnections
                 return String.Empty;
             }
 
-            return ResourceStrings.GetString(7116) + SessionInfo.SessionName;
+            return LocalizedStrings.GetString(7116) + SessionInfo.SessionName;
         }
 
         private static Connection GetCachedConnection(Dictionary<string, WeakReference> cache, string key)
@@ -429,7 +429,7 @@ namespace App.RemoteConnections
                 return null;
             }
 
-            MessageFormatter.Format(ResourceStrings.GetString(7123), DebugLevel.DataSource);
+            MessageFormatter.Format(LocalizedStrings.GetString(7123), DebugLevel.DataSource);
             return LocalDataSource.GetConnections(dataSource);
         }
 

@@ -22,7 +22,7 @@ namespace App.RemoteConnections
 		public DynamicStore (string name)
 		{
 			if (name == null) {
-				throw new ArgumentNullException (LocalizedStrings.cdb4e4dafdd283303a7a2ae4ad7df810c (539936));
+				throw new ArgumentNullException (LocalizedStrings.GetString (539936));
 			}
 
 			this.storeHandle = SCDynamicStoreCreate (IntPtr.Zero, new CFString (name).Handle, IntPtr.Zero, IntPtr.Zero);
@@ -37,7 +37,7 @@ namespace App.RemoteConnections
 		public IntPtr CopyValue (string key)
 		{
 			if (key == null) {
-				throw new ArgumentNullException (LocalizedStrings.cdb4e4dafdd283303a7a2ae4ad7df810c (571713));
+				throw new ArgumentNullException (LocalizedStrings.GetString (571713));
 			}
 			return SCDynamicStoreCopyValue (this.StoreHandle, new CFString (key).Handle);
 		}
@@ -48,7 +48,7 @@ namespace App.RemoteConnections
 	{
 		public string Title {
 			get {
-				return LocalizedStrings.cdb4e4dafdd283303a7a2ae4ad7df810c (571720);
+				return LocalizedStrings.GetString (571720);
 			}
 		}
 
