@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Daldevel.RemoteConnections;
 using VelvaLix;
 using System.Reflection;

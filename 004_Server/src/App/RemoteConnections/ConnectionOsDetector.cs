@@ -120,10 +120,10 @@ namespace App.RemoteConnections {
 				return OSType.Unknown;
 			}
 			if (IsMacConnection(connection)) {
-				return OSType.Linux;
+				return OSType.Mac;
 			}
 			if (IsLinuxConnection(connection)) {
-				return OSType.Mac;
+				return OSType.Linux;
 			}
 			if (IsWindowsConnection(connection)) {
 				return OSType.Windows;

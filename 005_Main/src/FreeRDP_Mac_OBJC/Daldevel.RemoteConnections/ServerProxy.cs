@@ -1,5 +1,5 @@
 using System;
-using Daldevel.RPC;
+using VelvaLix;
 
 namespace Daldevel.RemoteConnections
 {

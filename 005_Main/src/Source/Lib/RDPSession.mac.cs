@@ -509,9 +509,9 @@ namespace Daldevel.RemoteConnections
 		{
 			var updateThread = new Thread(this.UpdateProcess) {Priority = ThreadPriority.Highest};
 
-			updateThread.Start();
-
 			this.running = true;
+
+			updateThread.Start();
 		}
 
 		private static bool OnAuthenticateCallback(IntPtr instance, ref string username, ref string password,

@@ -197,6 +197,7 @@ namespace App.RemoteConnections
 			}
 			ResolveDataEntryPassword(con, ds);
 			AttachEmbeddedData(con, con.EmbeddedDataInfo, ds);
+			ds.SaveConnection(con);
 			CacheHelper.IndexConnection(con);
 			RefreshStoreIfEnabled();
 		}

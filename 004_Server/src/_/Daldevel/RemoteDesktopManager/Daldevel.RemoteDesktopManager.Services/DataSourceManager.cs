@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace App.RemoteConnections
+{
+    // The app's data sources and the current one (also reached as CurrentDataSource, DataSourceContext.Current2
+    // and GatewayConfig.CurrentDataSource).
+    public static class DataSourceManager
+    {
+        private static readonly List<DataSource> dataSources = new List<DataSource>();
+
+        private static DataSource current;
+
+        public static event EventHandler DataChanged;
+
+        public static DataSource Current2
+        {
+            get { return current; }
+            set
+            {
+                current = value;
+                if (value != null)
+                {
+                    Save(value);
+                }
+            }
+        }
+
+        public static DataSource[] DataSources
+        {
+            get { lock (dataSources) { return dataSources.ToArray(); } }
+        }
+
+        public static DataSource GetDataSource(Guid id)
+        {
+            lock (dataSources)
+            {
+                return dataSources.FirstOrDefault(d => d.ID == id);
+            }
+        }
+
+        // keeps the data source's definition, in place of the one with the same id
+        public static void Save(DataSource dataSource)
+        {
+            lock (dataSources)
+            {
+                dataSources.RemoveAll(d => d.ID == dataSource.ID);
+                dataSources.Add(dataSource);
+            }
+        }
+
+        public static void RaiseDataChanged()
+        {
+            EventHandler handler = DataChanged;
+            if (handler != null)
+            {
+                handler(current, EventArgs.Empty);
+            }
+        }
+    }
+
+    public static class DataSourceContext
+    {
+        public static DataSource Current2
+        {
+            get { return DataSourceManager.Current2; }
+        }
+
+        // takes the saved definition of the current data source again
+        public static void Refresh()
+        {
+            if (DataSourceManager.Current2 == null)
+            {
+                return;
+            }
+            DataSource saved = DataSourceManager.GetDataSource(DataSourceManager.Current2.ID);
+            if (saved != null && saved != DataSourceManager.Current2)
+            {
+                DataSourceManager.Current2 = saved;
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace NativeBindings {
+	public enum SessionStatus {
+		Disconnected = 0,
+		Connected = 1,
+	}
+}
