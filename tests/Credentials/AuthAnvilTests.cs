@@ -138,6 +138,21 @@ namespace Tests.Credentials
 
 			connection.AuthAnvilPasswordServerPasswordGuid = Guid.NewGuid().ToString();
 			Assert.False(new KeychainCredentialProvider().GetCredentials(connection).Result);
+
+			// no password chosen yet: the user is asked which one (declined unless the app answers)
+			connection.AuthAnvilPasswordServerPasswordGuid = null;
+			Assert.False(new KeychainCredentialProvider().GetCredentials(connection).Result);
+			App.RemoteConnections.AppContext.UserNotifier.CredentialChoice = c => server.WebServer.ToString();
+			try
+			{
+				credential = new KeychainCredentialProvider().GetCredentials(connection);
+			}
+			finally
+			{
+				App.RemoteConnections.AppContext.UserNotifier.CredentialChoice = null;
+			}
+			Assert.Equal("CORP\\webadmin:W3b!", credential.Domain + "\\" + credential.UserName + ":" + credential.Password);
+			Assert.Equal(server.WebServer.ToString(), connection.AuthAnvilPasswordServerPasswordGuid);
 			Assert.Equal(0, server.Server.SessionCount);
 		}
 

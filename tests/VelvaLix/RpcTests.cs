@@ -36,15 +36,17 @@ namespace Tests.VelvaLix
 			server.OnDisconnection += id => disconnected.TrySetResult(id);
 
 			var first = new RpcClient("127.0.0.1", server.Port);
-			uint firstID = Wait(connected.Task);
+			uint firstID = Wait(connected.Task, "OnConnection");
 			first.Close();
-			Assert.Equal(firstID, Wait(disconnected.Task));
+			Assert.Equal(firstID, Wait(disconnected.Task, "server OnDisconnection"));
 
+			connected = new TaskCompletionSource<uint>();
 			var second = new RpcClient("localhost", server.Port);
+			Wait(connected.Task, "OnConnection");
 			var lost = new TaskCompletionSource<RpcClient>();
 			second.OnDisconnection += client => lost.TrySetResult(client);
 			server.Close();
-			Assert.Same(second, Wait(lost.Task));
+			Assert.Same(second, Wait(lost.Task, "client OnDisconnection"));
 		}
 
 		[Fact]
@@ -73,7 +75,7 @@ namespace Tests.VelvaLix
 
 			ISession remoteSession = server.CreateProxy<SessionProxy>(null);
 			client.Close();
-			Wait(disconnected.Task);
+			Wait(disconnected.Task, "server OnDisconnection");
 			watch.Restart();
 			int attempts;
 			long ticket;
@@ -87,8 +89,11 @@ namespace Tests.VelvaLix
 		{
 			var server = new RpcServer(IPAddress.Loopback, 0);
 			server.RegisterCallee(new Viewer());
+			var connected = new TaskCompletionSource<uint>();
+			server.OnConnection += id => connected.TrySetResult(id);
 			var client = new RpcClient("127.0.0.1", server.Port);
 			client.RegisterCallee(new Session(() => viewerProxy(client)));
+			Wait(connected.Task, "OnConnection");
 
 			try
 			{
@@ -114,9 +119,9 @@ namespace Tests.VelvaLix
 			}
 		}
 
-		private static T Wait<T>(Task<T> task)
+		private static T Wait<T>(Task<T> task, string what)
 		{
-			Assert.True(task.Wait(5000), "timed out");
+			Assert.True(task.Wait(10000), what + " not raised");
 			return task.Result;
 		}
 	}

@@ -100,6 +100,16 @@ namespace VelvaLix
 		public void Stop()
 		{
 			this.stopped = true;
+
+			try
+			{
+				// Shutdown sends the peer its end of stream at once and wakes this side's reading thread.
+				this.tcpClient.Client.Shutdown(SocketShutdown.Both);
+			}
+			catch (Exception)
+			{
+			}
+
 			this.tcpClient.Close();
 			this.FailPending();
 		}

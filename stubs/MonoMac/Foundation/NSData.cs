@@ -31,6 +31,13 @@ namespace MonoMac.Foundation
 			return new NSData (Encoding.UTF8.GetBytes (s));
 		}
 
+		public static NSData FromArray (byte[] buffer)
+		{
+			if (buffer == null)
+				throw new ArgumentNullException ("buffer");
+			return new NSData (buffer);
+		}
+
 		public IntPtr Bytes {
 			get { return bytes; }
 		}

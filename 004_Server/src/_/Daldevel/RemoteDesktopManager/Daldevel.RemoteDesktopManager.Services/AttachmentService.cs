@@ -1,12 +1,10 @@
-using System;
-using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace App.RemoteConnections
 {
     public static class AttachmentService
     {
-        // the private attachment of a connection of the current data source that holds this kind of embedded data
+        // the attachment that holds this kind of embedded data for a connection of the current data source
         public static AttachmentItem GetAttachmentByFilename(string connectionId, string subType)
         {
             DataSource dataSource = DataSourceManager.Current2;
@@ -15,8 +13,7 @@ namespace App.RemoteConnections
             {
                 return null;
             }
-            return dataSource.Attachment.GetAttachments(connection)
-                .FirstOrDefault(a => a.IsPrivate && String.Equals(a.PrivateSubType ?? String.Empty, subType ?? String.Empty, StringComparison.OrdinalIgnoreCase));
+            return dataSource.Attachment.GetFirstAttachment(connection, subType);
         }
     }
 }

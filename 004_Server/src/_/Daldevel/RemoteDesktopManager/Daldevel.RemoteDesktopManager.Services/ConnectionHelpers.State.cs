@@ -21,8 +21,6 @@ namespace App.RemoteConnections
 
         private static bool isDirty;
 
-        private static bool eventsSuppressed;
-
         private static Action progressCallback;
 
         private static Func<Connection, bool> connectionFilter;
@@ -172,7 +170,7 @@ namespace App.RemoteConnections
 
         private static void SuppressAllEvents(bool suppress)
         {
-            eventsSuppressed = suppress;
+            DataSourceManager.EventsSuppressed = suppress;
         }
 
         private static void SetSourcesReadOnlyState(bool readOnly)

@@ -174,6 +174,8 @@ namespace App.RemoteConnections
     {
         public static Connection[] State { get; private set; }
 
+        public static List<Connection> Connections { get; private set; }
+
         public static void SaveState(Connection[] state)
         {
             State = state;
@@ -182,6 +184,7 @@ namespace App.RemoteConnections
 
         public static void SaveConnections(List<Connection> connections)
         {
+            Connections = connections;
         }
     }
 

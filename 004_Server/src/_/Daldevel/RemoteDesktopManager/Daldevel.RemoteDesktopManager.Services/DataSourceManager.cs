@@ -14,6 +14,9 @@ namespace App.RemoteConnections
 
         public static event EventHandler DataChanged;
 
+        // while set, data changes are not announced
+        public static bool EventsSuppressed { get; set; }
+
         public static DataSource Current2
         {
             get { return current; }
@@ -53,7 +56,7 @@ namespace App.RemoteConnections
         public static void RaiseDataChanged()
         {
             EventHandler handler = DataChanged;
-            if (handler != null)
+            if (handler != null && !EventsSuppressed)
             {
                 handler(current, EventArgs.Empty);
             }
