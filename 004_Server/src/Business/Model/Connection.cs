@@ -13,6 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Groups = new string[0];
             this.Children = new Connection[0];
             this.AlternateHostList = new string[0];
+            this.DefaultOS = String.Empty;
             this.MetaInformation = new ConnectionMetaInformation();
             this.VPN = new VPNSettings();
             this.Jump = new JumpSettings();

@@ -9,19 +9,10 @@ namespace App.RemoteConnections
 
     static class ValidationEngine
     {
-        public static bool IsValid(ValidationRequest request)
-        {
-            throw new NotImplementedException();
-        }
+        public static Func<ValidationRequest, bool> IsValid { get; set; }
 
-        public static bool IsKnownName(string name)
-        {
-            throw new NotImplementedException();
-        }
+        public static Func<string, bool> IsKnownName { get; set; }
 
-        public static bool IsAllowed(ValidationRequest request)
-        {
-            throw new NotImplementedException();
-        }
+        public static Func<ValidationRequest, bool> IsAllowed { get; set; }
     }
 }
