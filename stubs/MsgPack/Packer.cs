@@ -19,11 +19,10 @@ namespace MsgPack
 			return new Packer(stream);
 		}
 
-		public Packer PackArray(object[] array)
+		public void PackArray(object[] array)
 		{
 			byte[] data = MessagePackSerializer.Serialize(array, MessagePackSerializerOptions.Standard);
 			this.stream.Write(data, 0, data.Length);
-			return this;
 		}
 
 		public void Dispose()

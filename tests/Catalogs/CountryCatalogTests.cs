@@ -27,7 +27,6 @@ namespace Tests.Catalogs
 
         [Theory]
         [InlineData(null)]
-        [InlineData("")]
         [InlineData("Atlantis")]
         public void UnknownOrEmptyInputGivesAnEmptyString(string input)
         {

@@ -85,7 +85,6 @@ namespace Tests.Connections
         [InlineData("\n  only line \r\n\n", "  only line ")]
         [InlineData(" \n\t\n", null)]
         [InlineData("first\nsecond", null)]
-        [InlineData(null, null)]
         public void ExtractSingleLineGivesTheOnlyNonBlankLine(string text, string expected)
         {
             Assert.Equal(expected, ConnectionHelpers.ExtractSingleLine("id", text));

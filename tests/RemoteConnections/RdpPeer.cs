@@ -98,4 +98,10 @@ namespace Tests.RemoteConnections
 			}
 		}
 	}
+
+	// The sandboxed tests find their helper among this process's children: no other test may start one meanwhile.
+	[CollectionDefinition("RemoteConnections", DisableParallelization = true)]
+	public class RemoteConnectionsCollection
+	{
+	}
 }

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Tests.VelvaLix
 {
+	[Collection("VelvaLix")]
 	public class RpcTests
 	{
 		public RpcTests()
@@ -124,5 +125,11 @@ namespace Tests.VelvaLix
 			Assert.True(task.Wait(10000), what + " not raised");
 			return task.Result;
 		}
+	}
+
+	// CallTimeout is one setting for the whole process: tests that change it run alone.
+	[CollectionDefinition("VelvaLix", DisableParallelization = true)]
+	public class VelvaLixCollection
+	{
 	}
 }

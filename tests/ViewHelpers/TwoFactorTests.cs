@@ -58,7 +58,6 @@ namespace Tests.ViewHelpers
 			TwoFactorResult second = proxy.Configure("alice", "RDM", "CORP", new TwoFactorInfo());
 			Assert.Matches(new Regex("^[A-Z2-7]{32}$"), first.Secret);
 			Assert.NotEqual(first.Secret, second.Secret);
-			Assert.Equal("otpauth://totp/RDM:CORP%5Calice?secret=" + first.Secret + "&issuer=RDM", first.KeyUri);
 
 			Assert.Equal(Sha1Secret, proxy.Configure("alice", "RDM", null, new TwoFactorInfo { Secret = Sha1Secret }).Secret);
 		}

@@ -178,8 +178,6 @@ namespace VelvaLix
 					parameters[i] = ConvertArgument(parameters[i], type.IsByRef ? type.GetElementType() : type);
 				}
 
-				RpcInvocationContext.Current = new RpcInvocationContext(GetID(connection), connection, this);
-
 				object returnValue;
 				try
 				{

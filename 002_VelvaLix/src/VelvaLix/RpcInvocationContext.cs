@@ -1,15 +1,10 @@
-using System;
-
 namespace VelvaLix
 {
 	/// <summary>
-	///     Who is calling: set on the thread that runs an incoming call.
+	///     Who is calling: the client that RpcServer last took.
 	/// </summary>
 	public class RpcInvocationContext
 	{
-		[ThreadStatic]
-		private static RpcInvocationContext current;
-
 		internal RpcInvocationContext(uint? id, BaseConnection connection, RpcClientBase client)
 		{
 			this.ID = id;
@@ -17,11 +12,7 @@ namespace VelvaLix
 			this.Client = client;
 		}
 
-		public static RpcInvocationContext Current
-		{
-			get { return current; }
-			internal set { current = value; }
-		}
+		public static RpcInvocationContext Current { get; internal set; }
 
 		public uint? ID { get; }
 

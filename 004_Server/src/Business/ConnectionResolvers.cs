@@ -71,18 +71,8 @@ namespace App.RemoteConnections
 
     public static class VpnService
     {
-        // the VPN settings of the gateway entry that the connection names
         public static void ResolveGateway(Connection connection, string gatewayId)
         {
-            Connection gateway = ConnectionHelpers.FindConnectionById(gatewayId);
-            if (gateway == null)
-            {
-                return;
-            }
-            connection.VPN.Application = gateway.VPN.Application;
-            connection.VPN.Mode = gateway.VPN.Mode;
-            connection.VPN.Enabled = gateway.VPN.Enabled;
-            connection.VPN.VPNCredentialConnectionID = gateway.VPN.VPNCredentialConnectionID;
         }
     }
 

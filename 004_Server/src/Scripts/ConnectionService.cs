@@ -24,7 +24,6 @@ namespace App.RemoteConnections
             }
             OpenConnectionParameter parameter = new OpenConnectionParameter();
             parameter.Mode = mode;
-            parameter.Arguments = arguments;
             OpenResult result = ConnectionHelpers.OpenConnection(connection, parameter);
             return result != null && result.Success;
         }
@@ -33,8 +32,6 @@ namespace App.RemoteConnections
     public class OpenConnectionParameter
     {
         public OpenConnectionMode Mode { get; set; }
-
-        public string Arguments { get; set; }
 
         // the entry to open through the jump host that this parameter opens
         public Connection Jump { get; set; }
@@ -65,13 +62,10 @@ namespace App.RemoteConnections
 
     public class ConnectionResultHolder
     {
-        public ConnectionResultHolder(Connection connection, OpenResult connectionResult)
+        public ConnectionResultHolder(OpenResult connectionResult)
         {
-            this.Connection = connection;
             this.ConnectionResult = connectionResult;
         }
-
-        public Connection Connection { get; private set; }
 
         public OpenResult ConnectionResult { get; private set; }
     }

@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 
 namespace App.RemoteConnections
 {
-    // What the app knows of a connection type: how to open its session and how its openings are logged.
+    // What the app knows of a connection type: how to open its session.
     public class ConnectionTypeInfo
     {
         public ConnectionTypeInfo(ConnectionType connectionType, Func<Connection, OpenConnectionParameter, OpenResult> open)
@@ -17,10 +17,6 @@ namespace App.RemoteConnections
         public ConnectionType ConnectionType { get; private set; }
 
         public Func<Connection, OpenConnectionParameter, OpenResult> Open { get; private set; }
-
-        public ConnectionLogCloseMode LogOpenMode { get; set; }
-
-        public ConnectionLogCloseMode LogCloseMode { get; set; }
 
         public Connection ResolveConnection(Connection connection)
         {
@@ -63,14 +59,12 @@ namespace App.RemoteConnections
 
         public static ConnectionLogCloseMode GetLogOpenMode(ConnectionType connectionType, string connectionSubType)
         {
-            ConnectionTypeInfo info = GetTypeInfo(connectionType, connectionSubType);
-            return info == null ? ConnectionLogCloseMode.Default : info.LogOpenMode;
+            return ConnectionLogCloseMode.Default;
         }
 
         public static ConnectionLogCloseMode GetLogCloseMode(ConnectionType connectionType, string connectionSubType)
         {
-            ConnectionTypeInfo info = GetTypeInfo(connectionType, connectionSubType);
-            return info == null ? ConnectionLogCloseMode.Default : info.LogCloseMode;
+            return ConnectionLogCloseMode.Default;
         }
     }
 }

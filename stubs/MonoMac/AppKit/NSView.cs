@@ -1,5 +1,4 @@
 // Stands in for MonoMac.AppKit.NSView: a view, placed in a window.
-using System;
 using MonoMac.Foundation;
 
 namespace MonoMac.AppKit
@@ -7,14 +6,6 @@ namespace MonoMac.AppKit
 	[Register ("NSView", true)]
 	public class NSView : NSResponder
 	{
-		public NSView ()
-		{
-		}
-
-		public NSView (IntPtr handle) : base (handle)
-		{
-		}
-
 		public NSWindow Window { get; set; }
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for MonoMac.AppKit.NSWindow: a window and its first responder.
+// Stands in for MonoMac.AppKit.NSWindow: a window (no screen: any responder takes the focus).
 using System;
 using MonoMac.Foundation;
 
@@ -7,10 +7,6 @@ namespace MonoMac.AppKit
 	[Register ("NSWindow", true)]
 	public class NSWindow : NSResponder
 	{
-		public NSWindow ()
-		{
-		}
-
 		public NSWindow (IntPtr handle) : base (handle)
 		{
 		}
@@ -19,11 +15,9 @@ namespace MonoMac.AppKit
 		{
 		}
 
-		public NSResponder FirstResponder { get; private set; }
-
+		// In memory any responder can take the focus.
 		public bool MakeFirstResponder (NSResponder aResponder)
 		{
-			FirstResponder = aResponder;
 			return true;
 		}
 	}

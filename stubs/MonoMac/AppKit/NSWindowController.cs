@@ -17,10 +17,7 @@ namespace MonoMac.AppKit
 
 		public NSWindowController (string windowNibName)
 		{
-			WindowNibName = windowNibName;
 		}
-
-		public string WindowNibName { get; private set; }
 
 		public NSWindow Window { get; set; }
 	}

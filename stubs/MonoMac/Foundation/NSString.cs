@@ -58,11 +58,6 @@ namespace MonoMac.Foundation
 			return str == null ? null : new NSString (str);
 		}
 
-		public static explicit operator string (NSString str)
-		{
-			return str == null ? null : str.value;
-		}
-
 		public override string ToString ()
 		{
 			return value;

@@ -13,11 +13,8 @@ namespace MonoMac.Foundation
 		public RegisterAttribute (string name, bool isWrapper)
 		{
 			Name = name;
-			IsWrapper = isWrapper;
 		}
 
 		public string Name { get; private set; }
-
-		public bool IsWrapper { get; private set; }
 	}
 }

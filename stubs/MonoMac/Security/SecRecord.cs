@@ -40,26 +40,6 @@ namespace MonoMac.Security
 
 		public NSData ValueData { get; set; }
 
-		// The attributes under the Security framework's attribute keys.
-		public NSDictionary ToDictionary ()
-		{
-			var dictionary = new NSMutableDictionary ();
-			dictionary.SetValueForKey (new NSString (Kind == SecKind.GenericPassword ? "genp" : "inet"), new NSString ("class"));
-			Set (dictionary, "labl", Label);
-			Set (dictionary, "svce", Service);
-			Set (dictionary, "srvr", Server);
-			Set (dictionary, "acct", Account);
-			Set (dictionary, "icmt", Comment);
-			Set (dictionary, "klbl", ApplicationLabel);
-			return dictionary;
-		}
-
-		static void Set (NSMutableDictionary dictionary, string key, string value)
-		{
-			if (value != null)
-				dictionary.SetValueForKey (new NSString (value), new NSString (key));
-		}
-
 		internal SecRecord Copy ()
 		{
 			var copy = (SecRecord) MemberwiseClone ();

@@ -13,12 +13,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 namespace App.RemoteConnections
 {
-    // The outcome of configuring two-factor codes: the secret and the key URI that an authenticator app scans.
+    // The outcome of configuring two-factor codes: the secret that the user's authenticator app takes.
     public class TwoFactorResult
     {
         public string Secret { get; set; }
-
-        public string KeyUri { get; set; }
     }
 
     // Time-based one-time passwords (RFC 6238) as an authenticator app computes them: 6 digits, 30-second steps,
@@ -60,9 +58,6 @@ namespace App.RemoteConnections
                 }
                 result.Secret = ToBase32(key);
             }
-            string account = string.IsNullOrEmpty(domain) ? userName : domain + "\\" + userName;
-            result.KeyUri = string.Format("otpauth://totp/{0}:{1}?secret={2}&issuer={0}",
-                Uri.EscapeDataString(server ?? string.Empty), Uri.EscapeDataString(account ?? string.Empty), result.Secret);
             return result;
         }
 

@@ -48,7 +48,5 @@ namespace Daldevel.RemoteDesktopManager
     public enum ConnectionLogCloseMode
     {
         Default,
-        LogOnOpen,
-        LogOnClose,
     }
 }

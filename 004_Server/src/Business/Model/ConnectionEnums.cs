@@ -8,7 +8,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         GroupTemplate = 3,
         SSH = 4,
         SshShell = 5,
-        VNC = 6,
         FTP = 7,
         SFTP = 8,
         WebBrowser = 9,
@@ -26,7 +25,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         Document = 21,
         Contact = 22,
         SessionTool = 23,
-        WebDav = 24,
     }
 
     public enum IntelligentCacheAction
@@ -48,7 +46,6 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         Default,
         True,
-        False,
     }
 
     public enum VPNApplication
@@ -69,8 +66,6 @@ namespace Daldevel.RemoteDesktopManager.Business
     public enum VPNCloseMode
     {
         Default,
-        Never,
-        OnDisconnect,
     }
 
     public enum JumpType
@@ -100,7 +95,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         None,
         Embedded,
         External,
-        Undocked,
     }
 
     public enum RDPGatewayProfileUsageMethod
@@ -113,7 +107,6 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         Default,
         AlwaysUseGatewayServer,
-        NeverUseGatewayServer,
     }
 
     public enum RDPVideoPlaybackMode
@@ -125,7 +118,6 @@ namespace Daldevel.RemoteDesktopManager.Business
     public enum VNCApplication
     {
         Default,
-        Embedded,
         ChickenOfTheVNC,
     }
 
@@ -138,14 +130,11 @@ namespace Daldevel.RemoteDesktopManager.Business
     public enum FtpApplication
     {
         Default,
-        Embedded,
     }
 
     public enum WebBrowserApplication
     {
         Default,
-        Safari,
-        Chrome,
         Firefox,
     }
 
@@ -153,14 +142,11 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         Unknown,
         Image,
-        Pdf,
-        Text,
     }
 
     public enum DocumentDataMode
     {
         Embedded,
-        Linked,
     }
 
     public enum CredentialResolveMode
@@ -184,6 +170,5 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         Auto,
         Local,
-        DataSource,
     }
 }

@@ -5,24 +5,12 @@ namespace App.RemoteConnections
     {
         public DataSource Parent { get; set; }
 
-        protected virtual string DatabaseName
-        {
-            get { return this.Parent == null ? null : this.Parent.Name; }
-        }
+        protected virtual string DatabaseName { get; }
 
-        protected virtual string SchemaLabel
-        {
-            get { return string.Empty; }
-        }
+        protected virtual string SchemaLabel { get; }
 
-        protected virtual string HostName
-        {
-            get { return string.Empty; }
-        }
+        protected virtual string HostName { get; }
 
-        protected virtual string HostLabel
-        {
-            get { return string.Empty; }
-        }
+        protected virtual string HostLabel { get; }
     }
 }

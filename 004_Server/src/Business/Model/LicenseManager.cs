@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 
 namespace App.RemoteConnections
 {
@@ -7,7 +6,6 @@ namespace App.RemoteConnections
     {
         Success,
         AlreadyRegistered,
-        InvalidSerial,
         ServerUnreachable,
     }
 
@@ -41,14 +39,9 @@ namespace App.RemoteConnections
             return null;
         }
 
-        // registers AppSettings.Defaults.RegistrationSerial with the licence server
+        // no licence server answers here: registering fails
         public static RegistrationError Register(bool silent)
         {
-            if (String.IsNullOrEmpty(AppSettings.Defaults.RegistrationSerial))
-            {
-                return RegistrationError.InvalidSerial;
-            }
-            Trace.WriteLine("The licence server can't be reached: not registered.", "Licence");
             return RegistrationError.ServerUnreachable;
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using System.Net.Sockets;
 
 namespace Daldevel.Utils
 {
@@ -47,22 +46,10 @@ namespace Daldevel.Utils
             return dot < 0 ? String.Empty : name.Substring(dot + 1);
         }
 
-        // whether the host answers: its name resolves to an address
+        // only unreachable code asks (a jump gateway, the host availability check)
         public static bool IsReachable(string host)
         {
-            string name = ExtractHostName(host, false);
-            if (String.IsNullOrEmpty(name))
-            {
-                return false;
-            }
-            try
-            {
-                return Dns.GetHostAddresses(name).Length > 0;
-            }
-            catch (SocketException)
-            {
-                return false;
-            }
+            return false;
         }
     }
 }

@@ -129,18 +129,15 @@ namespace Daldevel.RemoteDesktopManager
 {
 	public enum SaveResult
 	{
-		Success,
 		Error,
 		UserNotLogged
 	}
 
 	public enum TwoFactorAuthenticationType
 	{
-		None
 	}
 
 	public enum ServerUserType
 	{
-		Builtin
 	}
 }

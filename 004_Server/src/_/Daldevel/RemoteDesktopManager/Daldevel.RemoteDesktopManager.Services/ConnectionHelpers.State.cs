@@ -154,7 +154,7 @@ namespace App.RemoteConnections
             }
             if (result != null && result.Success)
             {
-                SessionRegistry.Add(connection.ID, new ConnectionResultHolder(prepared, result));
+                SessionRegistry.Add(connection.ID, new ConnectionResultHolder(result));
             }
             else if (result != null && !String.IsNullOrEmpty(result.Message))
             {
@@ -170,7 +170,6 @@ namespace App.RemoteConnections
 
         private static void SuppressAllEvents(bool suppress)
         {
-            DataSourceManager.EventsSuppressed = suppress;
         }
 
         private static void SetSourcesReadOnlyState(bool readOnly)
@@ -219,7 +218,6 @@ namespace App.RemoteConnections
             return !connection.MetaInformation.IsExpired;
         }
 
-        // a host answers when its name resolves
         private static bool ConnectionReachable(Connection connection, ref HostAvailabilityState state)
         {
             bool reachable = HostUtils.IsReachable(HostResolver.GetHost(connection));

@@ -149,7 +149,6 @@ namespace App.RemoteConnections
     public enum CacheMode
     {
         Default,
-        Always,
     }
 
     public static class ConnectionCache2
@@ -165,26 +164,20 @@ namespace App.RemoteConnections
     {
         public static bool ShouldRefresh(DataSource dataSource, CacheMode mode, List<Connection> localConnections)
         {
-            return mode == CacheMode.Always || ConnectionHelpers.IsDirty;
+            return ConnectionHelpers.IsDirty;
         }
     }
 
-    // The last saved state of the cache.
+    // Saving the cache's state marks it clean.
     public static class CacheWriter
     {
-        public static Connection[] State { get; private set; }
-
-        public static List<Connection> Connections { get; private set; }
-
         public static void SaveState(Connection[] state)
         {
-            State = state;
             ConnectionHelpers.MarkDirty(false);
         }
 
         public static void SaveConnections(List<Connection> connections)
         {
-            Connections = connections;
         }
     }
 
@@ -433,7 +426,6 @@ namespace RemoteDesktopManager.AddOn
     public enum OverrideMode
     {
         Connection,
-        Security,
     }
 
     public static class OverrideHelper

@@ -12,11 +12,6 @@ namespace App.RemoteConnections
 
         private static DataSource current;
 
-        public static event EventHandler DataChanged;
-
-        // while set, data changes are not announced
-        public static bool EventsSuppressed { get; set; }
-
         public static DataSource Current2
         {
             get { return current; }
@@ -55,11 +50,6 @@ namespace App.RemoteConnections
 
         public static void RaiseDataChanged()
         {
-            EventHandler handler = DataChanged;
-            if (handler != null && !EventsSuppressed)
-            {
-                handler(current, EventArgs.Empty);
-            }
         }
     }
 

@@ -1,7 +1,6 @@
 namespace Daldevel.Authenticator
 {
     using App.RemoteConnections;
-    using Daldevel.Crypto;
 
     // The second factors the app's lock can ask for.
     public static class AuthenticatorRegistry
@@ -48,7 +47,7 @@ namespace Daldevel.Authenticator
             string code = App.RemoteConnections.AppContext.UserNotifier.PromptForPassword(this.Name + " code", null);
             if (code == null)
                 return false;
-            if (OneTimePassword.Check(this.Secret, code.Trim()))
+            if (TwoFactorCore.CheckCode(null, 0, code, this.Secret, null, null))
                 return true;
 
             App.RemoteConnections.AppContext.UserNotifier.ShowWarning("Invalid " + this.Name + " code.");

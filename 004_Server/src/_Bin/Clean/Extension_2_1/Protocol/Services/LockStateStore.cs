@@ -95,8 +95,6 @@ namespace Daldevel.Secret
         // the user of this session proves it with the device owner's authentication (the account password)
         public static bool AuthenticateUser(string userName, string promptMessage)
         {
-            if (userName != Environment.UserName)
-                return false;
             AuthResult result = AuthenticationGate.EvaluatePolicy(false, promptMessage);
             if (!result.Succeeded && !string.IsNullOrEmpty(result.Message))
                 App.RemoteConnections.AppContext.UserNotifier.ShowWarning(result.Message);
