@@ -56,7 +56,7 @@ namespace Tests.LocalAuthentication
 		}
 	}
 
-	[CollectionDefinition("LocalAuthentication")]
+	[CollectionDefinition("LocalAuthentication", DisableParallelization = true)]
 	public class LocalAuthenticationCollection : ICollectionFixture<LocalAuthenticationHelper>
 	{
 	}

@@ -115,8 +115,8 @@ namespace Tests.VelvaLix
 			}
 			finally
 			{
-				client.Close();
 				server.Close();
+				client.Close();
 			}
 		}
 
