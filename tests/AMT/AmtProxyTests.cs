@@ -24,8 +24,14 @@ namespace Tests.AMT
 		}
 	}
 
-	// The device listens on AMT's fixed ports, so these tests share one device and run one after the other.
-	public class AmtProxyTests : IClassFixture<AmtDeviceFixture>
+	// The device listens on AMT's fixed ports: these tests share one device and run alone, one after the other.
+	[CollectionDefinition("AMT", DisableParallelization = true)]
+	public class AmtCollection : ICollectionFixture<AmtDeviceFixture>
+	{
+	}
+
+	[Collection("AMT")]
+	public class AmtProxyTests
 	{
 		private readonly AmtDevice.AmtDevice device;
 

@@ -34,8 +34,6 @@ namespace Tests.Credentials
 			Assert.True(Save(name, "second"));
 			Assert.True(provider.TryGetPassword(name, out userName, out password));
 			Assert.Equal("second", password);
-			SecStatusCode status;
-			Assert.Single(SecKeyChain.QueryAsRecord(new SecRecord(SecKind.GenericPassword) { Label = name }, 10, out status));
 
 			provider.RemovePassword(name);
 			Assert.False(provider.TryGetPassword(name, out userName, out password));

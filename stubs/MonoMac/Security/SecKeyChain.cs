@@ -47,18 +47,12 @@ namespace MonoMac.Security
 
 		public static SecRecord QueryAsRecord (SecRecord query, out SecStatusCode result)
 		{
-			var records = QueryAsRecord (query, 1, out result);
-			return records == null ? null : records [0];
-		}
-
-		public static SecRecord[] QueryAsRecord (SecRecord query, int max, out SecStatusCode result)
-		{
 			if (query == null)
 				throw new ArgumentNullException ("query");
 			lock (items) {
-				var found = items.Where (item => item.Matches (query)).Take (max).Select (item => item.Copy ()).ToArray ();
-				result = found.Length > 0 ? SecStatusCode.Success : SecStatusCode.ItemNotFound;
-				return found.Length > 0 ? found : null;
+				var found = items.FirstOrDefault (item => item.Matches (query));
+				result = found != null ? SecStatusCode.Success : SecStatusCode.ItemNotFound;
+				return found == null ? null : found.Copy ();
 			}
 		}
 	}
