@@ -34,11 +34,7 @@ namespace Tests.Credentials
 			int other = Server.AddOrganization("Other", thumbprint);
 			OtherOrganization = Server.AddPassword(other, "Ops", "Router", "", "root", "R!");
 
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			Url = Server.Start(port);
+			Url = Server.Start(Ports.Free());
 		}
 
 		public AuthAnvilServer Server { get; private set; }

@@ -20,7 +20,7 @@ namespace Tests.MySql
         {
             folder = Path.Combine(Path.GetTempPath(), "mariadb-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            Port = FreePort();
+            Port = Ports.Free();
             bool root = Environment.UserName == "root";
             string user = root ? " --user=root" : string.Empty;
             Run(File.Exists("/usr/bin/mariadb-install-db") ? "/usr/bin/mariadb-install-db" : "/usr/bin/mysql_install_db",
@@ -122,15 +122,6 @@ namespace Tests.MySql
                     throw new InvalidOperationException(program + " failed: " + output);
                 }
             }
-        }
-
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

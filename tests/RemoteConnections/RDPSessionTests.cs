@@ -51,7 +51,7 @@ namespace Tests.RemoteConnections
 		[Fact]
 		public void ConnectFailsWhereNothingListens()
 		{
-			var session = new RDPSession { Host = "127.0.0.1", Port = RdpPeer.FreePort(), Width = 64, Height = 48 };
+			var session = new RDPSession { Host = "127.0.0.1", Port = (uint)Ports.Free(), Width = 64, Height = 48 };
 			Assert.False(session.Connect());
 		}
 	}

@@ -31,15 +31,6 @@ namespace Tests.RemoteConnections
 			get { return (uint)((IPEndPoint)this.listener.LocalEndpoint).Port; }
 		}
 
-		public static uint FreePort()
-		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			uint port = (uint)((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
-		}
-
 		public void Accept()
 		{
 			Task<TcpClient> accept = this.listener.AcceptTcpClientAsync();

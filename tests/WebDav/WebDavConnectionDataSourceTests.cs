@@ -87,7 +87,7 @@ namespace Tests.WebDav
         {
             Assert.False(NewSource("wrong").Connect());
             var unreachable = NewSource();
-            unreachable.Port = WebDavServer.FreePort();
+            unreachable.Port = Ports.Free();
             Assert.False(unreachable.Connect());
         }
 

@@ -22,7 +22,7 @@ namespace Tests.WebDav
             Folder = Path.Combine(Path.GetTempPath(), "webdav-" + Guid.NewGuid().ToString("N"));
             Root = Path.Combine(Folder, "root");
             Directory.CreateDirectory(Root);
-            Port = FreePort();
+            Port = Ports.Free();
             File.WriteAllText(Path.Combine(Folder, "htpasswd"), UserName + ":{PLAIN}" + Password + "\n");
             string config = Path.Combine(Folder, "nginx.conf");
             File.WriteAllText(config, string.Join("\n",
@@ -68,16 +68,6 @@ namespace Tests.WebDav
         public string Root { get; private set; }
 
         private string Folder { get; set; }
-
-        // a port on 127.0.0.1 that nothing listens on
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         public void Dispose()
         {
