@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using App.RemoteConnections;
 using Daldevel.RemoteConnections;
@@ -68,8 +69,10 @@ namespace Tests.Connections
                 {
                     client.GetStream().ReadTimeout = 15000;
                     Assert.Equal("HELLO user=alice domain=LAB size=800x600 depth=0", new StreamReader(client.GetStream()).ReadLine());
+                    Assert.IsAssignableFrom<IRDPSession>(SessionRegistry.Find(rdp.ID).ConnectionResult.Session);
                 }
-                Assert.IsAssignableFrom<IRDPSession>(SessionRegistry.Find(rdp.ID).ConnectionResult.Session);
+                // the host closed: the helper ends and the session leaves the registry
+                Assert.True(SpinWait.SpinUntil(() => SessionRegistry.Find(rdp.ID) == null, TimeSpan.FromSeconds(15)), "the session stayed registered");
             }
             finally
             {

@@ -4,20 +4,24 @@ using System.Text;
 using App.RemoteConnections;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 using MySqlConnector;
 using Xunit;
 
 namespace Tests.MySql
 {
+    // J12: the MySQL data source's own attachment store. SetDocumentFile sets the current data source: one at a time with
+    // the other ConnectionHelpers tests.
+    [Collection("ConnectionHelpers")]
     public class AttachmentRepositoryTests : IClassFixture<MariaDbServer>
     {
         private readonly MariaDbServer server;
-        private readonly AttachmentRepository repository;
+        private readonly AttachmentRepositoryBase repository;
 
         public AttachmentRepositoryTests(MariaDbServer server)
         {
             this.server = server;
-            repository = new AttachmentRepository { Parent = new DataAccess(server.DataSource()) };
+            repository = server.DataSource().Attachment;
         }
 
         private AttachmentItem Save(Connection connection, string name, string text, bool isPrivate = false, string subType = "")
@@ -121,6 +125,30 @@ namespace Tests.MySql
             repository.DeleteConnectionAttachments(connection, null);
             Assert.Empty(repository.GetAttachments(connection));
             Assert.Single(repository.GetAttachments(other));
+        }
+
+        [Fact]
+        public void SetDocumentFileStoresTheFileUnderTheEntryOfTheCurrentDataSource()
+        {
+            MySQLConnectionDataSource source = server.DataSource();
+            DataSourceManager.Current2 = source;
+            Connection document = new Connection { Name = "manual", ConnectionType = ConnectionType.Document };
+            string file = Path.Combine(Path.GetTempPath(), "manual-" + document.ID + ".pdf");
+            byte[] bytes = { 37, 80, 68, 70, 0, 255 };
+            File.WriteAllBytes(file, bytes);
+            try
+            {
+                ConnectionHelpers.SetDocumentFile(document, file);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+
+            AttachmentItem attachment = source.Attachment.GetFirstAttachment(document, "");
+            Assert.Equal(Path.GetFileName(file), attachment.Filename);
+            Assert.True(attachment.IsPrivate);
+            Assert.Equal(bytes, source.Attachment.GetAttachmentData(attachment));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Daldevel.RemoteConnections;
 using Xunit;
@@ -33,6 +34,8 @@ namespace Tests.RemoteConnections
 					Assert.Equal(102, session.Width);
 					Assert.Equal("bob", session.Username);
 
+					int losses = 0;
+					session.OnConnectionLost = () => losses++;
 					var region = new TaskCompletionSource<int[]>();
 					var clipboard = new TaskCompletionSource<string>();
 					session.OnRegionUpdated = (x, y, width, height) => region.TrySetResult(new[] { x, y, width, height });
@@ -56,6 +59,50 @@ namespace Tests.RemoteConnections
 					session.Disconnect();
 					Assert.True(helper.WaitForExit((int)RdpPeer.Timeout.TotalMilliseconds), "the helper did not quit");
 					Assert.Null(peer.ReadLine());
+					Thread.Sleep(500);
+					Assert.Equal(0, losses);
+				}
+				finally
+				{
+					Kill(helper);
+				}
+			}
+		}
+
+		[Fact]
+		public void TheHostClosingEndsTheHelperAndLosesTheConnectionOnce()
+		{
+			using (var peer = new RdpPeer())
+			{
+				var session = new SandboxedRDPSession(HelperFolder);
+				Assert.True(session.Launched);
+				Process helper = FindHelper();
+
+				try
+				{
+					session.Host = "127.0.0.1";
+					session.Port = peer.Port;
+					session.Width = 64;
+					session.Height = 48;
+					int losses = 0;
+					var lost = new TaskCompletionSource<bool>();
+					session.OnConnectionLost = () =>
+					{
+						losses++;
+						lost.TrySetResult(true);
+					};
+
+					Assert.True(session.Connect());
+					peer.Accept();
+					Assert.StartsWith("HELLO", peer.ReadLine());
+					session.StartUpdateProcess();
+					peer.CloseConnection();
+
+					Assert.True(helper.WaitForExit((int)RdpPeer.Timeout.TotalMilliseconds), "the helper did not quit");
+					Assert.True(RdpPeer.Wait(lost.Task));
+					Thread.Sleep(500);
+					Assert.Equal(1, losses);
+					session.Disconnect();
 				}
 				finally
 				{

@@ -5,6 +5,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources {
     public class MySQLConnectionDataSource : DataSource {
         public MySQLConnectionDataSource() {
             this.Port = 3306;
+            this.Attachment = new AttachmentRepository { Parent = new DataAccess(this) };
         }
         public string Host { get; set; }
         public int Port { get; set; }

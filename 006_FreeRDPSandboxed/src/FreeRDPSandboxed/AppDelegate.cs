@@ -35,6 +35,7 @@ namespace FreeRDPSandboxed
 
 			session.IPCContainer = true;
 			session.IPCContainderID = uid;
+			session.OnConnectionLost = this.OnConnectionLost;
 
 			BaseConnectionSettings.CallTimeout = 10000;
 			this.client = new RpcClient("localhost", serverPort);		

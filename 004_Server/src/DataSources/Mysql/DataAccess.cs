@@ -8,17 +8,26 @@ namespace App.RemoteConnections
     // Runs SQL on a MySQL data source's database (MySqlConnector), one connection a call unless a transaction is given.
     public class DataAccess
     {
-        private readonly string connectionString;
+        private readonly MySQLConnectionDataSource dataSource;
 
         public DataAccess(MySQLConnectionDataSource dataSource)
         {
-            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder();
-            builder.Server = dataSource.Host;
-            builder.Port = (uint)dataSource.Port;
-            builder.Database = dataSource.Database;
-            builder.UserID = dataSource.UserName;
-            builder.Password = dataSource.Password;
-            this.connectionString = builder.ConnectionString;
+            this.dataSource = dataSource;
+        }
+
+        // the data source's settings as they are now
+        private string ConnectionString
+        {
+            get
+            {
+                MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder();
+                builder.Server = this.dataSource.Host;
+                builder.Port = (uint)this.dataSource.Port;
+                builder.Database = this.dataSource.Database;
+                builder.UserID = this.dataSource.UserName;
+                builder.Password = this.dataSource.Password;
+                return builder.ConnectionString;
+            }
         }
 
         public static object GuidToDbValue(Guid id)
@@ -85,7 +94,7 @@ namespace App.RemoteConnections
 
         private T Run<T>(IDbTransaction transaction, string sql, IDbDataParameter[] parameters, int timeout, Func<IDbCommand, T> action)
         {
-            IDbConnection connection = transaction != null ? transaction.Connection : new MySqlConnection(this.connectionString);
+            IDbConnection connection = transaction != null ? transaction.Connection : new MySqlConnection(this.ConnectionString);
             try
             {
                 if (connection.State != ConnectionState.Open)
