@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using App.RemoteConnections;
 using MonoMac.Foundation;
 using MonoMac.Security;
@@ -37,6 +39,23 @@ namespace Tests.Credentials
 
 			provider.RemovePassword(name);
 			Assert.False(provider.TryGetPassword(name, out userName, out password));
+		}
+
+		[Fact]
+		public void Saved_names_are_contained_and_listed_in_order()
+		{
+			string later = "zz-" + NewName(), earlier = "aa-" + NewName();
+			Assert.True(Save(later, "2"));
+			Assert.True(Save(earlier, "1"));
+
+			Assert.True(provider.ContainsPassword(earlier));
+			Assert.False(provider.ContainsPassword(NewName()));
+			List<string> names = provider.GetAllPasswords().Select(entry => entry.Name).ToList();
+			Assert.InRange(names.IndexOf(earlier), 0, names.IndexOf(later) - 1);
+
+			provider.RemovePassword(earlier);
+			provider.RemovePassword(later);
+			Assert.False(provider.ContainsPassword(earlier));
 		}
 
 		[Fact]

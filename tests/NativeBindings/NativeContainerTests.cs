@@ -1,96 +1,54 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using MonoMac.AppKit;
 using MonoMac.Foundation;
-using MonoMac.ObjCRuntime;
 using NativeBindings;
 using Xunit;
 
 namespace Tests.NativeBindings
 {
+	// J25: NativeContainer over the project's iTermViewController binding, run by the native class's stand-in.
 	public class NativeContainerTests
 	{
-		// The native side of a session: it tells its owner the session's status through "sessionStatusChanged:".
-		class SessionController : NSObject, INativeViewController
+		static NativeContainer NewTerminal ()
 		{
-			readonly NSObject owner;
-			public int Disconnects;
-			bool connected;
-
-			public SessionController (NSObject owner)
-			{
-				this.owner = owner;
-			}
-
-			public NSView NativeView => null;
-
-			public void Connect (NSDictionary options) => Report (SessionStatus.Connected);
-
-			public void SendInput (NSData data)
-			{
-			}
-
-			[Export ("disconnect")]
-			void Disconnect ()
-			{
-				Disconnects++;
-				Report (SessionStatus.Disconnected);
-			}
-
-			[Export ("isConnected")]
-			bool IsConnected () => connected;
-
-			void Report (SessionStatus status)
-			{
-				connected = status == SessionStatus.Connected;
-				var number = NSNumber.FromInt32 ((int) status);
-				Messaging.void_objc_msgSend_IntPtr (owner.Handle, Selector.GetHandle ("sessionStatusChanged:"), number.Handle);
-				GC.KeepAlive (number);
-			}
+			return new NativeContainer ((owner, settings) => new iTermViewController (owner, settings, owner), new NSDictionary ());
 		}
 
 		[Fact]
-		public void StatusComesFromTheNativeSideAndDisconnectIsSentOnlyWhileConnected ()
+		public void TheControllerReportsConnectedThenDisconnectedToItsContainer ()
 		{
-			SessionController controller = null;
-			var container = new NativeContainer ((owner, settings) => controller = new SessionController (owner));
-			int changes = 0;
-			container.SessionStatusChanged += (sender, e) => changes++;
-
-			container.Disconnect ();
-			Assert.Equal (0, controller.Disconnects);
+			var container = NewTerminal ();
+			var statuses = new List<SessionStatus> ();
+			container.SessionStatusChanged += (sender, e) => statuses.Add (container.SessionStatus);
 
 			container.Connect (new NSDictionary ());
-			Assert.Equal (SessionStatus.Connected, container.SessionStatus);
-			Assert.Equal (1, changes);
-			Assert.True (container.SendMessageBool ("isConnected"));
+			Assert.Equal (new List<SessionStatus> { SessionStatus.Connected }, statuses);
+			Assert.IsType<NSView> (container.SessionView);
+			container.SendInput (NSData.FromString ("ls\n"));
+			container.Focus ();
 
 			container.Disconnect ();
-			Assert.Equal (1, controller.Disconnects);
-			Assert.Equal (SessionStatus.Disconnected, container.SessionStatus);
-			Assert.Equal (2, changes);
-
+			Assert.Equal (new List<SessionStatus> { SessionStatus.Connected, SessionStatus.Disconnected }, statuses);
 			container.Disconnect ();
-			Assert.Equal (1, controller.Disconnects);
+			Assert.Equal (2, statuses.Count);
 		}
 
 		[Fact]
-		public void ASelectorTheControllerDoesNotExportIsReportedAndSkipped ()
+		public void ASelectorTheControllerDoesNotImplementIsReportedAndSkipped ()
 		{
-			var container = new NativeContainer ((owner, settings) => new SessionController (owner));
+			var container = NewTerminal ();
 			var output = new StringWriter ();
 			var previous = Console.Out;
 			Console.SetOut (output);
 			try {
-				container.Focus ();
 				Assert.False (container.SendMessageBool ("isReadOnly"));
-				Assert.Null (container.SendMessage<NSView> ("nativeView"));
+				Assert.Same (container.SessionView, container.SendMessage<NSView> ("nativeView"));
 			} finally {
 				Console.SetOut (previous);
 			}
-			Assert.Contains ("Native object does not implement selector: focus", output.ToString ());
-			Assert.Contains ("Native object does not implement selector: isReadOnly", output.ToString ());
-			Assert.Contains ("Native object does not implement selector: nativeView", output.ToString ());
+			Assert.Equal ("Native object does not implement selector: isReadOnly" + Environment.NewLine, output.ToString ());
 		}
 	}
 }

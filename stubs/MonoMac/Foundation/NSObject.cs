@@ -53,7 +53,7 @@ namespace MonoMac.Foundation
 
 		public virtual bool RespondsToSelector (Selector sel)
 		{
-			return sel != null && Dispatcher.FindExport (GetType (), sel.Name) != null;
+			return sel != null && Dispatcher.FindExport (Dispatcher.Receiver (this).GetType (), sel.Name) != null;
 		}
 
 		public virtual NSObject ValueForKey (NSString key)

@@ -13,8 +13,12 @@ namespace MonoMac.Foundation
 		public RegisterAttribute (string name, bool isWrapper)
 		{
 			Name = name;
+			IsWrapper = isWrapper;
 		}
 
 		public string Name { get; private set; }
+
+		// A binding of a native class: its messages go to that class.
+		public bool IsWrapper { get; private set; }
 	}
 }

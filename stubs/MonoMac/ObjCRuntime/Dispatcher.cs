@@ -1,6 +1,9 @@
-// Stands in for the Objective-C runtime's message dispatch: a selector runs the managed method that exports it.
+// Stands in for the Objective-C runtime's message dispatch: a selector runs the managed method that exports it. An
+// instance of a binding's wrapper class ([Register (name, true)] outside this stand-in) is answered by the stand-in native
+// class of that name (MonoMac.Native), never by the wrapper's own exports; a message to a class runs its static exports.
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using MonoMac.Foundation;
 
@@ -8,7 +11,10 @@ namespace MonoMac.ObjCRuntime
 {
 	static class Dispatcher
 	{
-		const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+		// The native object behind each instance of a binding's wrapper class.
+		static readonly ConditionalWeakTable<NSObject, object> natives = new ConditionalWeakTable<NSObject, object> ();
 
 		// An object returned by a message lives at least until the next message sent on the same thread.
 		[ThreadStatic]
@@ -28,20 +34,50 @@ namespace MonoMac.ObjCRuntime
 			return null;
 		}
 
+		// The object that answers obj's messages: obj, or the native object behind a binding's wrapper.
+		internal static object Receiver (NSObject obj)
+		{
+			for (var type = obj.GetType (); type.Assembly != typeof (Dispatcher).Assembly; type = type.BaseType) {
+				var register = (RegisterAttribute) Attribute.GetCustomAttribute (type, typeof (RegisterAttribute), false);
+				if (register != null && register.IsWrapper)
+					return natives.GetValue (obj, o => Activator.CreateInstance (NativeClass (register.Name), true));
+			}
+			return obj;
+		}
+
+		static Type NativeClass (string name)
+		{
+			var type = Type.GetType ("MonoMac.Native." + name);
+			if (type == null)
+				throw new InvalidOperationException (string.Format ("Class {0} is not loaded", name));
+			return type;
+		}
+
 		internal static object Send (IntPtr receiver, IntPtr selector, params object[] args)
 		{
 			string name = Selector.GetName (selector);
+			string className = Class.GetName (receiver);
+			if (className != null)
+				return Invoke (NativeClass (className), null, name, args);
 			var target = Runtime.GetNSObject (receiver);
 			if (target == null)
 				throw new InvalidOperationException (string.Format ("No object for handle 0x{0:x} (selector {1})", receiver.ToInt64 (), name));
 			return Send (target, name, args);
 		}
 
+		// A method that returns its receiver (an init) gives back the object the message was sent to.
 		internal static object Send (NSObject target, string selector, params object[] args)
 		{
-			var method = FindExport (target.GetType (), selector);
+			var receiver = Receiver (target);
+			var result = Invoke (receiver.GetType (), receiver, selector, args);
+			return result == receiver ? target : result;
+		}
+
+		static object Invoke (Type type, object target, string selector, object[] args)
+		{
+			var method = FindExport (type, selector);
 			if (method == null)
-				throw new InvalidOperationException (string.Format ("-[{0} {1}]: unrecognized selector sent to instance", target.GetType ().Name, selector));
+				throw new InvalidOperationException (string.Format ("{0}[{1} {2}]: unrecognized selector sent to {3}", target == null ? "+" : "-", type.Name, selector, target == null ? "class" : "instance"));
 			var parameters = method.GetParameters ();
 			var values = new object [parameters.Length];
 			for (int i = 0; i < parameters.Length && i < args.Length; i++)

@@ -7,7 +7,7 @@ namespace MonoMac.Security
 {
 	public static class SecKeyChain
 	{
-		static readonly List<SecRecord> items = new List<SecRecord> ();
+		internal static readonly List<SecRecord> items = new List<SecRecord> ();
 
 		public static SecStatusCode Add (SecRecord record)
 		{

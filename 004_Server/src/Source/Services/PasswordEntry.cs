@@ -1,8 +1,9 @@
 namespace App.RemoteConnections
 {
 	// A password kept by a credential store.
-	public abstract class PasswordEntry
+	public interface PasswordEntry
 	{
+		string Name { get; }
 	}
 
 	// The Windows credential manager's kinds, which the credential stores take as they are.
