@@ -19,6 +19,6 @@ namespace MonoMac.Foundation
 		public string Name { get; private set; }
 
 		// A binding of a native class: its messages go to that class.
-		public bool IsWrapper { get; private set; }
+		internal bool IsWrapper { get; private set; }
 	}
 }
