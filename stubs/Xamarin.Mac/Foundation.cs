@@ -25,6 +25,8 @@ namespace Foundation
     {
         public NSObject() { }
         public NSObject(IntPtr handle) { }
+
+        public void BeginInvokeOnMainThread(Action action) => NSApplication.InvokeOnMainLoop(action);
     }
 
     public class NSString : NSObject

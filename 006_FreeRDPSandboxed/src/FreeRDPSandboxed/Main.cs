@@ -14,7 +14,8 @@ namespace FreeRDPSandboxed
 			try {
 				MonoMac.AppKit.NSApplication.Init ();
 				NSApplication.Main (args);
-			} catch (Exception) {
+			} catch (Exception e) {
+				Console.Error.WriteLine (e);
 				Process current = Process.GetCurrentProcess ();
 				current.CloseMainWindow ();
 			}

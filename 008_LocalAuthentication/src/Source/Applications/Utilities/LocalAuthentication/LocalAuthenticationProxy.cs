@@ -61,7 +61,7 @@ namespace LocalAuthenticationUtility
             } catch (IOException) {
             } finally {
                 client.Close();
-                NSApplication.SharedApplication.Terminate(null);
+                NSApplication.SharedApplication.BeginInvokeOnMainThread(() => NSApplication.SharedApplication.Terminate(null));
             }
         }
 
@@ -82,7 +82,7 @@ namespace LocalAuthenticationUtility
                 context.LocalizedFallbackTitle = fallbackTitle;
             }
 
-            var replied = new ManualResetEvent(false);
+            using var replied = new ManualResetEvent(false);
             var result = false;
             NSError error = null;
             context.EvaluatePolicy(policy, localizedReason, (success, replyError) => {
