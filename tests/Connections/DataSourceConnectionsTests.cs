@@ -192,6 +192,14 @@ namespace Tests.Connections
         }
 
         [Fact]
+        public void ADataSourceWhoseActivationThrowsLoadsNothing()
+        {
+            new FailingDataSource(new Connection { Name = "unreached" }).Load();
+
+            Assert.DoesNotContain(ConnectionHelpers.Connections, c => c.Name == "unreached");
+        }
+
+        [Fact]
         public void AnExpiredDataSourceSavesNothing()
         {
             WebDavConnectionDataSource source = Current();
@@ -201,6 +209,18 @@ namespace Tests.Connections
             ConnectionHelpers.SaveConnection(source, new Connection { Name = "late" });
 
             Assert.Empty(OnServer());
+        }
+
+        private class FailingDataSource : MemoryDataSource
+        {
+            public FailingDataSource(params Connection[] connections) : base(connections)
+            {
+            }
+
+            public override bool Connect()
+            {
+                throw new InvalidOperationException("unreachable");
+            }
         }
 
         private class FileDataSource : MemoryDataSource

@@ -74,7 +74,6 @@ namespace App.RemoteConnections
 				catch (WebException e)
 				{
                     ConnectionNotifier.LogError(e, true);
-					return DoOnFalse(func, error);
 				}
 				catch (Exception e)
 				{

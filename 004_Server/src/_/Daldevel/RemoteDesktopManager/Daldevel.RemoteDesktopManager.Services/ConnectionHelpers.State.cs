@@ -68,7 +68,7 @@ namespace App.RemoteConnections
 
         public static Guid DataSourceId
         {
-            get { return CurrentDataSource.ID; }
+            get { return CurrentDataSource == null ? Guid.Empty : CurrentDataSource.ID; }
         }
 
         public static DataSourceSettings Settings
@@ -200,7 +200,7 @@ namespace App.RemoteConnections
         private static bool ContainsGroup(string group, List<Connection> connections)
         {
             return connections.Any(c => String.Equals(c.GroupMain, group, StringComparison.OrdinalIgnoreCase))
-                || connectionCache.Connections.Any(c => IsGroup(c, true) && String.Equals(c.GroupMain, group, StringComparison.OrdinalIgnoreCase));
+                || connectionCache.ToArray().Any(c => IsGroup(c, true) && String.Equals(c.GroupMain, group, StringComparison.OrdinalIgnoreCase));
         }
 
         private static bool IsSameEntry(Connection a, Connection b)
@@ -278,7 +278,7 @@ namespace App.RemoteConnections
                 group = separator < 0 ? null : group.Substring(0, separator);
             }
             connection.Parent = String.IsNullOrEmpty(group) ? null
-                : connectionCache.Connections.FirstOrDefault(c => c != connection && IsGroup(c, false) && String.Equals(c.GroupMain, group, StringComparison.OrdinalIgnoreCase));
+                : connectionCache.ToArray().FirstOrDefault(c => c != connection && IsGroup(c, false) && String.Equals(c.GroupMain, group, StringComparison.OrdinalIgnoreCase));
         }
 
         private static void DetachConnection(Connection connection)

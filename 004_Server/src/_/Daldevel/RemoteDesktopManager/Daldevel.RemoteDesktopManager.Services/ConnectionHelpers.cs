@@ -25,6 +25,10 @@ namespace App.RemoteConnections
             {
                 ErrorLogger.Log(LocalizedStrings.GetString(6899));
                 monitor = DataSourceManager.GetDataSource(connection.DataSourceID);
+                if (monitor == null)
+                {
+                    return false;
+                }
             }
 
             AttachmentItem item = AttachmentService.GetAttachmentByFilename(connection.ID.ToString(), info.SubType);
@@ -57,13 +61,18 @@ namespace App.RemoteConnections
             attachment.ConnectionID = connection.ID;
             
             ConnectionStore.RemoveMetaData(connection);
-            if (monitor != null)
+            try
             {
-                monitor.Attachment.Add(attachment, physicaleFile);
+                if (monitor != null)
+                {
+                    monitor.Attachment.Add(attachment, physicaleFile);
+                }
             }
-
-            if (File.Exists(tmp))
-                File.Delete(tmp);
+            finally
+            {
+                if (File.Exists(tmp))
+                    File.Delete(tmp);
+            }
 
             return true;
         }
@@ -502,7 +511,7 @@ namespace App.RemoteConnections
             }
             catch
             {
-                return true;
+                return false;
             }
         }
 

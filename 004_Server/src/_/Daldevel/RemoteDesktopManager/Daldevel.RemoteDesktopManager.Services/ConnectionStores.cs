@@ -30,7 +30,7 @@ namespace App.RemoteConnections
 
         public static bool IsLoaded
         {
-            get { return ConnectionHelpers.CurrentDataSource != null && copies.ContainsKey(ConnectionHelpers.CurrentDataSource.ID); }
+            get { lock (copies) { return ConnectionHelpers.CurrentDataSource != null && copies.ContainsKey(ConnectionHelpers.CurrentDataSource.ID); } }
         }
 
         public static List<Connection> LocalConnections
