@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -96,6 +97,19 @@ namespace Tests.AMT
 			}
 			proxy.Stop();
 			Assert.Equal(new[] { "Couldn't authenticate using Digest v2", "Failed to authenticate with server" }, logs.ToArray());
+		}
+
+		[Fact]
+		public void StopBeforeAnyClientOpensNoKvmConnection()
+		{
+			var proxy = new AmtProxy(Configuration("P@ssw0rd"));
+			proxy.Start();
+			proxy.Stop();
+			Thread.Sleep(500);
+
+			// The pending accept ends with the listener: nothing reaches the device, nothing throws on a pool thread.
+			Assert.DoesNotContain(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(),
+				c => c.RemoteEndPoint.Port == 16994 && c.State == TcpState.Established);
 		}
 
 		[Fact]

@@ -109,9 +109,21 @@ namespace Daldevel.AMT
             listener.BeginAcceptTcpClient(ar =>
             {
                 var tmpListener = (TcpListener) ar.AsyncState;
+                TcpClient client;
+                try
+                {
+                    client = tmpListener.EndAcceptTcpClient(ar);
+                }
+                catch (ObjectDisposedException)
+                {
+                    // Stopped before any client connected.
+                    return;
+                }
+
                 var kvm = GetKvmConnection();
                 if (kvm == null)
                 {
+                    client.Close();
                     return;
                 }
 
@@ -119,11 +131,11 @@ namespace Daldevel.AMT
                 {
                     var sslStream = new SslStream(kvm.GetStream(), false, OnRemoteCertificateValidation, OnLocalCertificateSelection);
 
-                    sslStream.BeginAuthenticateAsClient(AmtConfiguration.Host, null, SslProtocols.Tls, false, OnSslAuthenticationEnd, new object [] { tmpListener.EndAcceptTcpClient(ar), kvm, sslStream });
+                    sslStream.BeginAuthenticateAsClient(AmtConfiguration.Host, null, SslProtocols.Tls, false, OnSslAuthenticationEnd, new object [] { client, kvm, sslStream });
                 }
                 else
                 {
-                    OnClientConnected(new Session(tmpListener.EndAcceptTcpClient(ar), kvm));
+                    OnClientConnected(new Session(client, kvm));
                 }
 
             }, listener);
@@ -143,10 +155,12 @@ namespace Daldevel.AMT
             catch (Exception ex)
             {
                 Log($"SSL authentication attempt failed because of the following exception: {ex.Message}");
+                sslStream.Close();
+                client.Close();
                 return;
             }
 
-            OnClientConnected(new Session(client, kvm));
+            OnClientConnected(new Session(client, kvm, sslStream));
         }
 
         private bool Authenticate()

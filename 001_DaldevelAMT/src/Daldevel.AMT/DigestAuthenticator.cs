@@ -109,6 +109,7 @@ namespace Daldevel.AMT
             md5.Initialize();
 
             var hash = md5.ComputeHash(inputBytes);
+            md5.Dispose();
 
             return ByteArrayToString(hash);
         }

@@ -12,7 +12,7 @@ namespace Daldevel.AMT
         private readonly TcpClient tcpAmt;
         private readonly TcpClient tcpClient;
 
-        public Session(TcpClient client, TcpClient kvm)
+        public Session(TcpClient client, TcpClient kvm, Stream kvmStream = null)
         {
             tcpClient = client;
             var clientStream = client.GetStream();
@@ -21,7 +21,7 @@ namespace Daldevel.AMT
             clientWriter = new BinaryWriter(clientStream);
 
             tcpAmt = kvm;
-            var kvmStream = kvm.GetStream();
+            kvmStream = kvmStream ?? kvm.GetStream();
 
             kvmReader = new BinaryReader(kvmStream);
             kvmWriter = new BinaryWriter(kvmStream);

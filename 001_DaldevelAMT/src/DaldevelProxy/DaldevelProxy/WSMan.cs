@@ -138,6 +138,7 @@ namespace Daldevel.AMT
                     size = resStm.Read(buf, 0, 256);
                 }
                 body = result.ToString();
+                rsp.Close();
             }
             catch (WebException)
             {
