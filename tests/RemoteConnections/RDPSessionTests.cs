@@ -1,3 +1,5 @@
+using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Daldevel.RemoteConnections;
 using Xunit;
@@ -53,6 +55,46 @@ namespace Tests.RemoteConnections
 		{
 			var session = new RDPSession { Host = "127.0.0.1", Port = (uint)Ports.Free(), Width = 64, Height = 48 };
 			Assert.False(session.Connect());
+		}
+
+		[Fact]
+		public void OnlyLatinLettersAndDigitsHaveTheirOwnVirtualKey()
+		{
+			VirtualKeyCode code;
+			Assert.True(NativeRDP.TryGetVirtualKeyCodeFromChar('a', out code));
+			Assert.Equal(0x41, (int)code);
+			Assert.False(NativeRDP.TryGetVirtualKeyCodeFromChar('é', out code));
+		}
+
+		[Fact]
+		public void DisconnectKeepsTheFrameWhileTheUpdateIsInsideCheckEventHandles()
+		{
+			using (var peer = new RdpPeer())
+			{
+				var session = new RDPSession { Host = "127.0.0.1", Port = peer.Port, Width = 64, Height = 48 };
+				var inside = new TaskCompletionSource<string>();
+				var leave = new ManualResetEventSlim();
+				session.OnServerClipboard = text =>
+				{
+					inside.TrySetResult(text);
+					leave.Wait();
+				};
+
+				Assert.True(session.Connect());
+				peer.Accept();
+				session.StartUpdateProcess();
+				peer.WriteLine("pasted");
+				Assert.Equal("pasted", RdpPeer.Wait(inside.Task));
+
+				// The clipboard callback runs inside CheckEventHandles.
+				var disconnect = new Thread(() => session.Disconnect());
+				disconnect.Start();
+				Assert.False(disconnect.Join(500));
+				Assert.NotEqual(IntPtr.Zero, session.MemoryBuffer.Handle);
+				leave.Set();
+				Assert.True(disconnect.Join(RdpPeer.Timeout));
+				Assert.Equal(IntPtr.Zero, session.MemoryBuffer.Handle);
+			}
 		}
 	}
 }

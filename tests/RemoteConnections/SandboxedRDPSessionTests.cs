@@ -112,6 +112,43 @@ namespace Tests.RemoteConnections
 		}
 
 		[Fact]
+		public void TheConnectionIsLostAfterAReconnect()
+		{
+			using (var peer = new RdpPeer())
+			{
+				var session = new SandboxedRDPSession(HelperFolder);
+				Process helper = FindHelper();
+
+				try
+				{
+					session.Host = "127.0.0.1";
+					session.Port = peer.Port;
+					session.Width = 64;
+					session.Height = 48;
+					var lost = new TaskCompletionSource<bool>();
+					session.OnConnectionLost = () => lost.TrySetResult(true);
+
+					Assert.True(session.Connect());
+					peer.Accept();
+					session.StartUpdateProcess();
+					session.Disconnect(true);
+					Assert.True(session.Connect());
+					peer.Accept();
+					Assert.StartsWith("HELLO", peer.ReadLine());
+					session.StartUpdateProcess();
+					peer.CloseConnection();
+
+					Assert.True(RdpPeer.Wait(lost.Task));
+					session.Disconnect();
+				}
+				finally
+				{
+					Kill(helper);
+				}
+			}
+		}
+
+		[Fact]
 		public void ConnectionIsLostWhenTheHelperGoes()
 		{
 			// No folder: the helper is taken from the app bundle's Contents/Frameworks.

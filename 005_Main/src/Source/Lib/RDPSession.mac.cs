@@ -10,21 +10,22 @@ namespace Daldevel.RemoteConnections
 	/// </summary>
 	public class RDPSession : IRDPSession
 	{
-		private static NativeRDP.AuthenticateCallback authenticateCallback;
-		private static NativeRDP.ClipboardUpdateCallback clipboardUpdateCallback;
-		private static NativeRDP.ErrorCallback errorCallback;
-		private static NativeRDP.AuthenticateCallback gatewayAuthenticateCallback;
-		private static NativeRDP.RegionUpdatedCallback regionUpdatedCallback;
-		private static NativeRDP.VerifyCertificateCallback verifyCertificateCallback;
-		private static NativeRDP.VerifyX509CertificateCallback verifyX509CertificateCallback;
-		private static NativeRDP.NewCursorCallback newCursorCallback;
-		private static NativeRDP.FreeCursorCallback freeCursorCallback;
-		private static NativeRDP.SetCursorCallback setCursorCallback;
-		private static NativeRDP.DefaultCursorCallback defaultCursorCallback;
+		private NativeRDP.AuthenticateCallback authenticateCallback;
+		private NativeRDP.ClipboardUpdateCallback clipboardUpdateCallback;
+		private NativeRDP.ErrorCallback errorCallback;
+		private NativeRDP.AuthenticateCallback gatewayAuthenticateCallback;
+		private NativeRDP.RegionUpdatedCallback regionUpdatedCallback;
+		private NativeRDP.VerifyCertificateCallback verifyCertificateCallback;
+		private NativeRDP.VerifyX509CertificateCallback verifyX509CertificateCallback;
+		private NativeRDP.NewCursorCallback newCursorCallback;
+		private NativeRDP.FreeCursorCallback freeCursorCallback;
+		private NativeRDP.SetCursorCallback setCursorCallback;
+		private NativeRDP.DefaultCursorCallback defaultCursorCallback;
 		private int height;
 		private bool ipcContainer;
 		private bool running;
 		private int width;
+		private Thread updateThread;
 
 		private static readonly Dictionary<IntPtr, RDPSession> SessionsByContext =
 			new Dictionary<IntPtr, RDPSession>();
@@ -372,7 +373,7 @@ namespace Daldevel.RemoteConnections
 
 			errorCallback = OnErrorCallback;
 			authenticateCallback = OnAuthenticateCallback;
-			gatewayAuthenticateCallback = OnGatewayAuthenticateCallback;
+			gatewayAuthenticateCallback = gatewayAuthenticateCallback ?? OnGatewayAuthenticateCallback;
 			regionUpdatedCallback = OnRegionUpdatedCallback;
 			clipboardUpdateCallback = OnClipboardUpdateCallback;
 			verifyCertificateCallback = OnVerifyCertificateCallback;
@@ -403,6 +404,8 @@ namespace Daldevel.RemoteConnections
 			if (result <= 0)
 			{
 				NativeRDP.Disconnect(this.Instance);
+				SessionsByContext.Remove(this.Instance);
+				this.MemoryBuffer.Dispose();
 
 				return false;
 			}
@@ -477,6 +480,11 @@ namespace Daldevel.RemoteConnections
 			this.OnRegionUpdated = null;
 			this.running = false;
 
+			if (this.updateThread != null && this.updateThread != Thread.CurrentThread)
+			{
+				this.updateThread.Join();
+			}
+
 			this.MemoryBuffer.Dispose();
 		}
 
@@ -507,11 +515,11 @@ namespace Daldevel.RemoteConnections
 
 		public void StartUpdateProcess()
 		{
-			var updateThread = new Thread(this.UpdateProcess) {Priority = ThreadPriority.Highest};
+			this.updateThread = new Thread(this.UpdateProcess) {Priority = ThreadPriority.Highest};
 
 			this.running = true;
 
-			updateThread.Start();
+			this.updateThread.Start();
 		}
 
 		private static bool OnAuthenticateCallback(IntPtr instance, ref string username, ref string password,

@@ -502,7 +502,7 @@ namespace Daldevel.RemoteConnections
 
 		public void Disconnect(bool reconnecting = false)
 		{
-			this.disconnecting = true;
+			this.disconnecting = !reconnecting;
 			if (this.process.Connected)
 			{
 				this.process.ClientProxy.Disconnect(reconnecting);

@@ -165,7 +165,7 @@ namespace Daldevel.RemoteConnections
             vkcode = (VirtualKeyCode)0;
             chr = char.ToUpper(chr);
 
-            if (Char.IsLetterOrDigit(chr))
+            if (chr < 0x80 && Char.IsLetterOrDigit(chr))
             {
                 vkcode = (VirtualKeyCode)chr;
                 return true;

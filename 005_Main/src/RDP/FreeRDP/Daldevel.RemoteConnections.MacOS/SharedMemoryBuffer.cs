@@ -47,14 +47,19 @@ namespace Daldevel.RemoteConnections
             int fd = shm_open(buffer.Name, O_ReadWrite);
 
             if (fd < 0)
+            {
+                NativeRDP.DestroySharedBuffer(buffer.Name);
                 return null;
+            }
 
             buffer.Handle = Syscall.mmap(IntPtr.Zero, (ulong)size, MmapProts.PROT_READ | MmapProts.PROT_WRITE, MmapFlags.MAP_SHARED, fd, 0);
+            Syscall.close(fd);
 
             if (buffer.Handle == IntPtr.Zero || buffer.Handle == Syscall.MAP_FAILED)
+            {
+                NativeRDP.DestroySharedBuffer(buffer.Name);
                 return null;
-
-            Syscall.close(fd);
+            }
 
             return buffer;
         }
@@ -82,11 +87,10 @@ namespace Daldevel.RemoteConnections
                 return null;
 
             buffer.Handle = Syscall.mmap(IntPtr.Zero, (ulong)size, MmapProts.PROT_READ, MmapFlags.MAP_SHARED, fd, 0);
+            Syscall.close(fd);
 
             if (buffer.Handle == IntPtr.Zero || buffer.Handle == Syscall.MAP_FAILED)
                 return null;
-
-            Syscall.close(fd);
 
             return buffer;
         }
