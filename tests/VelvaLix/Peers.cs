@@ -21,6 +21,29 @@ namespace Tests.VelvaLix
 		bool Connect(string host, out int attempts, out long ticket);
 	}
 
+	// A ref argument and a set-only property.
+	public interface ICounter
+	{
+		int Step { set; }
+
+		void Add(ref int total);
+	}
+
+	public class Counter : ICounter
+	{
+		private int step;
+
+		public int Step
+		{
+			set { this.step = value; }
+		}
+
+		public void Add(ref int total)
+		{
+			total += this.step;
+		}
+	}
+
 	public class Viewer : IViewer
 	{
 		public ManualResetEventSlim Gate { get; } = new ManualResetEventSlim(true);

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using VelvaLix;
 using Xunit;
@@ -46,8 +48,49 @@ namespace Tests.VelvaLix
 			Wait(connected.Task, "OnConnection");
 			var lost = new TaskCompletionSource<RpcClient>();
 			second.OnDisconnection += client => lost.TrySetResult(client);
+			int port = server.Port;
 			server.Close();
 			Assert.Same(second, Wait(lost.Task, "client OnDisconnection"));
+			Assert.ThrowsAny<SocketException>(() => new RpcClient("127.0.0.1", port));
+		}
+
+		[Fact]
+		public void CompiledProxiesPassRefArgumentsAndSetOnlyProperties()
+		{
+			var server = new RpcServer(IPAddress.Loopback, 0);
+			server.RegisterCallee(new Counter());
+			var client = new RpcClient("127.0.0.1", server.Port);
+			try
+			{
+				ICounter counter = client.CreateProxy<ICounter>();
+				counter.Step = 2;
+				int total = 40;
+				counter.Add(ref total);
+				Assert.Equal(42, total);
+			}
+			finally
+			{
+				client.Close();
+				server.Close();
+			}
+		}
+
+		[Fact]
+		public void ALengthThatAStrayPeerSeemsToAnnounceTakesNoMemory()
+		{
+			var server = new RpcServer(IPAddress.Loopback, 0);
+			var disconnected = new TaskCompletionSource<uint>();
+			server.OnDisconnection += id => disconnected.TrySetResult(id);
+			long before = GC.GetTotalMemory(true);
+			using (var peer = new TcpClient("127.0.0.1", server.Port))
+			{
+				byte[] request = Encoding.ASCII.GetBytes("GET / HTTP/1.0\r\n\r\n"); // "GET " reads as 542393671 bytes
+				peer.GetStream().Write(request, 0, request.Length);
+			}
+
+			Wait(disconnected.Task, "OnDisconnection");
+			Assert.InRange(GC.GetTotalMemory(false) - before, long.MinValue, 64 << 20);
+			server.Close();
 		}
 
 		[Fact]

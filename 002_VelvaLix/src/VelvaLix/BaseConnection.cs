@@ -126,8 +126,18 @@ namespace VelvaLix
 				byte[] header = new byte[4];
 				while (this.ReadExactly(header))
 				{
-					byte[] body = new byte[BitConverter.ToInt32(header, 0)];
-					if (!this.ReadExactly(body))
+					// The body grows as its bytes come, not at once to the length that the peer announces.
+					int length = BitConverter.ToInt32(header, 0);
+					byte[] body = new byte[Math.Min(length, 4096)];
+					bool complete = this.ReadExactly(body);
+					while (complete && body.Length < length)
+					{
+						int offset = body.Length;
+						Array.Resize(ref body, (int)Math.Min(length, 2L * offset));
+						complete = this.ReadExactly(body, offset);
+					}
+
+					if (!complete)
 					{
 						break;
 					}
@@ -163,9 +173,8 @@ namespace VelvaLix
 			}
 		}
 
-		private bool ReadExactly(byte[] buffer)
+		private bool ReadExactly(byte[] buffer, int offset = 0)
 		{
-			int offset = 0;
 			while (offset < buffer.Length)
 			{
 				int read = this.stream.Read(buffer, offset, buffer.Length - offset);

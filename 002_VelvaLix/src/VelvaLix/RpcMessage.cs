@@ -74,7 +74,7 @@ namespace VelvaLix
 		protected static byte[] ReadBytes(BinaryReader reader)
 		{
 			int length = reader.ReadInt32();
-			return length < 0 ? null : reader.ReadBytes(length);
+			return length < 0 ? null : reader.ReadBytes((int)Math.Min(length, reader.BaseStream.Length - reader.BaseStream.Position));
 		}
 	}
 }

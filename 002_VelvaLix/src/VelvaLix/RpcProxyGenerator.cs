@@ -193,7 +193,7 @@ public class {className} : {baseInterface}
 
 			if (setter != null)
 			{
-				setterInfo = new BetterTypeInfo(setter.MethodInfo.ReturnType);
+				setterInfo = new BetterTypeInfo(setter.MethodInfo.GetParameters().Last().ParameterType);
 			}
 
 			string propertyName = (getter ?? setter).Name.Substring(4);
@@ -249,7 +249,7 @@ public class {className} : {baseInterface}
 		{
 			foreach (BetterTypeInfo parameter in parameters)
 			{
-				if (parameter.IsOut)
+				if (parameter.IsOut && !parameter.IsRef)
 				{
 					yield return $"{parameter.Name} = default({parameter.TypeName});".Indent(1);
 				}

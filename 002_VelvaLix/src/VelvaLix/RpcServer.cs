@@ -214,6 +214,7 @@ namespace VelvaLix
         public override void Close()
         {
             Logger.Log("Closing RpcServer", LogFlags.Trace);
+            listener.TcpListener.Stop();
 
             var clientCollection = clientsByID.Values;
             foreach (var client in clientCollection)

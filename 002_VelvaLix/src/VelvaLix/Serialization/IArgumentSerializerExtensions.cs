@@ -48,7 +48,7 @@ namespace VelvaLix.Serialization
 			for (int i = 0; i < betterParameters.Length; i++)
 			{
 				BetterTypeInfo p = betterParameters[i];
-				if ((p.IsOut && outParameters) || (!p.IsOut && !outParameters))
+				if ((p.IsOut && outParameters) || ((!p.IsOut || p.IsRef) && !outParameters))
 				{
 					outObjects.Add(parameters[i]);
 				}
@@ -66,7 +66,7 @@ namespace VelvaLix.Serialization
 			{
 				BetterTypeInfo p = betterParameters[i];
 				bool @out = p.IsRef | p.IsOut;
-				if ((@out && outParameters) || (!@out && !outParameters))
+				if ((@out && outParameters) || ((!@out || p.IsRef) && !outParameters))
 				{
 					parameters[i] = newParameters[outIndex++];
 				}
