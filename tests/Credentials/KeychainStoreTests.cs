@@ -31,7 +31,7 @@ namespace Tests.Credentials
 			string userName, password;
 			Assert.True(provider.TryGetPassword(name, out userName, out password));
 			Assert.Equal("first", password);
-			Assert.Equal(string.Empty, userName);
+			Assert.Equal("alice", userName);
 
 			Assert.True(Save(name, "second"));
 			Assert.True(provider.TryGetPassword(name, out userName, out password));
@@ -56,6 +56,18 @@ namespace Tests.Credentials
 			provider.RemovePassword(earlier);
 			provider.RemovePassword(later);
 			Assert.False(provider.ContainsPassword(earlier));
+		}
+
+		[Fact]
+		public void A_save_that_the_keychain_refuses_gives_false()
+		{
+			string name = NewName();
+			var other = new SecRecord(SecKind.GenericPassword) { Label = "another label", Service = name, Account = "alice" };
+			Assert.Equal(SecStatusCode.Success, SecKeyChain.Add(other));
+			string userName, password;
+			Assert.False(Save(name, "new"));
+			Assert.False(provider.TryGetPassword(name, out userName, out password));
+			SecKeyChain.Remove(other);
 		}
 
 		[Fact]

@@ -47,19 +47,19 @@ namespace Tests.MySql
         }
 
         [Fact]
-        public void SavingAgainUpdatesTheAttachmentAndKeepsItsData()
+        public void SavingAgainUpdatesTheAttachmentAndItsData()
         {
             Connection connection = new Connection();
             AttachmentItem attachment = Save(connection, "a.txt", "first");
             attachment.GroupName = "Servers";
-            attachment.Filename = "renamed.txt";
 
-            repository.SaveAttachment(attachment, "b.txt", Encoding.UTF8.GetBytes("second"));
+            repository.SaveAttachment(attachment, "b.txt", Encoding.UTF8.GetBytes("second!"));
 
             AttachmentItem listed = Assert.Single(repository.GetAttachments(connection));
             Assert.Equal("Servers", listed.GroupName);
-            Assert.Equal("renamed.txt", listed.Filename);
-            Assert.Equal("first", Encoding.UTF8.GetString(repository.GetAttachmentData(attachment)));
+            Assert.Equal("b.txt", listed.Filename);
+            Assert.Equal(7, listed.Size);
+            Assert.Equal("second!", Encoding.UTF8.GetString(repository.GetAttachmentData(attachment)));
         }
 
         [Fact]

@@ -265,7 +265,7 @@ namespace App.RemoteConnections {
 				string text = ConnectionErrorMessages.UnableToConnectToTheSpecifiedURL;
 				bool isUserAction = false;
 				bool shown = AppContext.UserNotifier.ShowError(text, isUserAction);
-				return true;
+				return false;
 			}
 			if (String.IsNullOrEmpty(this.sessionToken)) {
 				return false;

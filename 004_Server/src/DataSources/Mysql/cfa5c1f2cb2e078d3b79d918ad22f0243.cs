@@ -105,14 +105,13 @@ namespace App.RemoteConnections
         {
             if (attachment != null)
             {
-                if (this.AttachmentExists(attachment.ID))
+                bool exists = this.AttachmentExists(attachment.ID);
+                if (!exists)
                 {
-                    this.UpdateAttachment(attachment);
-                    return;
+                    attachment.CreatedBy = CurrentUser.CurrentUserName;
+                    attachment.CreationDateTime = DateTime.Now;
                 }
 
-                attachment.CreatedBy = CurrentUser.CurrentUserName;
-                attachment.CreationDateTime = DateTime.Now;
                 attachment.Size = data.Length;
                 if (!string.IsNullOrEmpty(fileName))
                 {
@@ -122,7 +121,7 @@ namespace App.RemoteConnections
                 {
                     byte[] packedData = this.PackData(attachment, data);
                     IDbDataParameter[] parameters = new IDbDataParameter[] { this.Database.CreateParameter(LocalizedStrings.GetString(79372), attachment.ID), this.Database.CreateParameter(LocalizedStrings.GetString(127166), attachment.ConnectionID), this.Database.CreateParameter(LocalizedStrings.GetString(79583), JsonSerializer.Serialize(attachment)), this.Database.CreateParameter(LocalizedStrings.GetString(561430), DateTime.Now), this.Database.CreateParameter(LocalizedStrings.GetString(129342), CurrentUser.CurrentUserName), this.Database.CreateParameter(LocalizedStrings.GetString(561465), packedData), this.Database.CreateParameter(LocalizedStrings.GetString(561496), packedData.Length), this.Database.CreateParameter(LocalizedStrings.GetString(561515), Daldevel.RemoteDesktopManager.AttachmentFlags.Compressed), this.Database.CreateParameter(LocalizedStrings.GetString(80246), attachment.GroupName), this.Database.CreateParameter(LocalizedStrings.GetString(80138), attachment.SecurityGroup), this.Database.CreateParameter(LocalizedStrings.GetString(561528), attachment.IsPrivate), this.Database.CreateParameter(LocalizedStrings.GetString(561549), DataAccess.GuidToDbValue(attachment.HistoryID)), this.Database.CreateParameter(LocalizedStrings.GetString(127442), attachment.PrivateSubType) };
-                    int result = this.Database.ExecuteNonQuery(LocalizedStrings.GetString(561570), parameters);
+                    int result = this.Database.ExecuteNonQuery(LocalizedStrings.GetString(exists ? 562318 : 561570), parameters);
                 }
             }
 
@@ -143,8 +142,9 @@ namespace App.RemoteConnections
         public override void SaveAttachmentFile(Daldevel.RemoteDesktopManager.Business.AttachmentItem attachment, string filePath)
         {
             {
-                byte[] packedData = this.PackData(attachment, Daldevel.Utils.FileUtils.ReadAllBytes(filePath));
-                attachment.Size = packedData.Length;
+                byte[] data = Daldevel.Utils.FileUtils.ReadAllBytes(filePath);
+                byte[] packedData = this.PackData(attachment, data);
+                attachment.Size = data.Length;
                 attachment.Filename = System.IO.Path.GetFileName(filePath);
                 IDbDataParameter[] parameters = new IDbDataParameter[] { this.Database.CreateParameter(LocalizedStrings.GetString(127166), this.Database.ToDbValue(attachment.ConnectionID)), this.Database.CreateParameter(LocalizedStrings.GetString(79583), JsonSerializer.Serialize(attachment)), this.Database.CreateParameter(LocalizedStrings.GetString(561430), DateTime.Now), this.Database.CreateParameter(LocalizedStrings.GetString(561496), packedData.Length), this.Database.CreateParameter(LocalizedStrings.GetString(561515), Daldevel.RemoteDesktopManager.AttachmentFlags.Compressed), this.Database.CreateParameter(LocalizedStrings.GetString(129342), CurrentUser.CurrentUserName), this.Database.CreateParameter(LocalizedStrings.GetString(561465), packedData), this.Database.CreateParameter(LocalizedStrings.GetString(80246), attachment.GroupName), this.Database.CreateParameter(LocalizedStrings.GetString(80138), attachment.SecurityGroup), this.Database.CreateParameter(LocalizedStrings.GetString(561528), attachment.IsPrivate), this.Database.CreateParameter(LocalizedStrings.GetString(561549), this.Database.ToDbValue(attachment.HistoryID)), this.Database.CreateParameter(LocalizedStrings.GetString(127442), attachment.PrivateSubType), this.Database.CreateParameter(LocalizedStrings.GetString(79372), this.Database.ToDbValue(attachment.ID)) };
                 int result = this.Database.ExecuteNonQuery(LocalizedStrings.GetString(562318), parameters);

@@ -97,16 +97,17 @@ namespace App.RemoteConnections
 					ApplicationLabel=ApplicationInfo.ApplicationIds.ApplicationLabel,
 					Label=name,
 					Service=name,
-					Account=string.Empty,
+					Account=userName??string.Empty,
 					Comment=comment,
 					ValueData=NSData.FromString(password)
 				};
 				SecStatusCode res2=MonoMac.Security.SecKeyChain.Add(record);
-				return true;
+				return res2==SecStatusCode.Success;
 			}
+			record.Account=userName??string.Empty;
 			record.ValueData=NSData.FromString(password);
 			SecStatusCode res3=MonoMac.Security.SecKeyChain.Update(query,record);
-			return true;
+			return res3==SecStatusCode.Success;
 		}
 
 		private static SecRecord FindRecord(SecRecord query)

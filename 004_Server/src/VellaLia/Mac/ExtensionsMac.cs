@@ -17,13 +17,15 @@ namespace App.RemoteConnections
         {
             using (NSData data = image.ToPngData())
             {
-                return new Bitmap(data.AsStream());
+                var stream = new MemoryStream();
+                data.AsStream().CopyTo(stream);
+                return new Bitmap(stream);
             }
         }
 
         public static byte[] ToPngBytes(this NSImage image)
         {
-            var bitmap = image.ToBitmap();
+            using (var bitmap = image.ToBitmap())
             using(var ms = new MemoryStream())
             {
                 bitmap.Save(ms, ImageFormat.Png);

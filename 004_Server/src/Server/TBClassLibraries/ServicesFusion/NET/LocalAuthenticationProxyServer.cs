@@ -119,6 +119,8 @@ namespace App.RemoteConnections
 
             if (!connected)
             {
+                if (!helperProcess.HasExited)
+                    helperProcess.Kill();
                 hasFailed = true;
                 return false;
             }
@@ -129,7 +131,7 @@ namespace App.RemoteConnections
 
         private void OnHelperExited(object sender, EventArgs e)
         {
-            Proxy.Client.Close();
+            Proxy.Client?.Close();
             hasFailed = true;
         }
     }
