@@ -49,7 +49,7 @@ namespace Tests.Catalogs
         {
             Assert.True(ConnectionOsDetector.IsWindowsConnection(WithOS("Ubuntu", "", ConnectionType.SFTP)));
             Assert.True(ConnectionOsDetector.IsMacConnection(WithOS("", "", ConnectionType.SSH)));
-            Assert.Equal(OSType.Mac, ConnectionOsDetector.DetectOSType(WithOS("Ubuntu Linux", "", ConnectionType.SSH)));
+            Assert.Equal(OSType.Linux, ConnectionOsDetector.DetectOSType(WithOS("Ubuntu Linux", "", ConnectionType.SSH)));
             Assert.False(ConnectionOsDetector.IsLinuxConnection(WithOS("", "", ConnectionType.SSH)));
             Assert.False(ConnectionOsDetector.IsMacConnection(null));
         }

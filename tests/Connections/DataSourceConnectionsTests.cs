@@ -211,6 +211,39 @@ namespace Tests.Connections
             Assert.Empty(OnServer());
         }
 
+        [Fact]
+        public void AnEntryDeletedOfflineLeavesTheLocalCopy()
+        {
+            var gone = new Connection { Name = "gone" };
+            var source = new OfflineDataSource(new Connection { Name = "kept" }, gone).Load();
+            LocalDataSource.IsOfflineMode = true;
+            try
+            {
+                gone.OfflineAction = OfflineAction.Delete;
+                ConnectionHelpers.SaveConnection(source, gone);
+
+                Assert.Equal(OfflineAction.Delete, gone.OfflineAction);
+                Assert.Equal(new[] { "kept" }, ConnectionHelpers.Connections.Select(c => c.Name));
+                Assert.Equal(new[] { "kept" }, LocalDataSource.GetConnections(source).Select(c => c.Name));
+            }
+            finally
+            {
+                LocalDataSource.IsOfflineMode = false;
+            }
+        }
+
+        private class OfflineDataSource : MemoryDataSource
+        {
+            public OfflineDataSource(params Connection[] connections) : base(connections)
+            {
+            }
+
+            public override OfflineMode OfflineMode
+            {
+                get { return OfflineMode.ReadWrite; }
+            }
+        }
+
         private class FailingDataSource : MemoryDataSource
         {
             public FailingDataSource(params Connection[] connections) : base(connections)

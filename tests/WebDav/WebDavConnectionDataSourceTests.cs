@@ -83,6 +83,28 @@ namespace Tests.WebDav
         }
 
         [Fact]
+        public void SavingAFolderKeepsTheOtherFolders()
+        {
+            var source = Connected();
+            var first = new Connection { Name = "first", ConnectionType = ConnectionType.ConnectionContainer };
+            source.SaveConnection(first);
+            source.SaveConnection(new Connection { Name = "second", ConnectionType = ConnectionType.ConnectionContainer });
+            source.SaveConnection(new Connection { ID = first.ID, Name = "renamed", ConnectionType = ConnectionType.ConnectionContainer });
+
+            Assert.Equal(new[] { "renamed", "second" }, Connected().GetConnections().Select(c => c.Name).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void SaveAndDeleteFailWhenTheFileCannotBeRead()
+        {
+            Directory.CreateDirectory(Path.Combine(server.Root, directory, "connections.xml"));
+            var source = Connected();
+
+            Assert.False(source.SaveConnection(new Connection { Name = "new" }));
+            Assert.False(source.DeleteConnection(new Connection { Name = "old" }));
+        }
+
+        [Fact]
         public void ConnectFailsForAWrongPasswordOrAnUnreachableServer()
         {
             Assert.False(NewSource("wrong").Connect());

@@ -96,7 +96,7 @@ namespace App.RemoteConnections {
 			if (connection == null) {
 				return false;
 			}
-			if (connection.ConnectionType == ConnectionType.SSH) {
+			if (connection.ConnectionType == ConnectionType.SSH && String.IsNullOrEmpty(connection.MetaInformation.OS)) {
 				return true;
 			}
 			if (String.IsNullOrEmpty(connection.MetaInformation.OS)) {

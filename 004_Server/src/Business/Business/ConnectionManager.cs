@@ -37,7 +37,7 @@ namespace App.RemoteConnections
 
             if (LocalDataSource.CanSaveOffline)
             {
-                if (connection.OfflineAction != OfflineAction.Add)
+                if (connection.OfflineAction != OfflineAction.Add && connection.OfflineAction != OfflineAction.Delete)
                 {
                     connection.UpdatedBy = CurrentUser.CurrentUserName;
                     connection.UpdateDateTime = DateTime.Now;
@@ -197,7 +197,7 @@ namespace App.RemoteConnections
                     {
                         if (useCase.Process.Id != SessionInfo.CurrentProcess.Id)
                         {
-                            return ConnectionTypeRegistry.GetLogOpenMode(session.ConnectionType, session.ConnectionSubType);
+                            return ConnectionTypeRegistry.GetLogCloseMode(session.ConnectionType, session.ConnectionSubType);
                         }
                     }
                 }

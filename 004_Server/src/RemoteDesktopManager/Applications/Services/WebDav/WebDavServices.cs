@@ -129,7 +129,7 @@ namespace App.RemoteConnections
 
 						using (var tempFile = new StreamWriter(tempPathFile))
 						{
-							tempFile.Write(sessionEntry.Connection.WebDav.PrivateKeyData);
+							tempFile.Write(key.PrivateKeyData);
 							tempFile.Close();
 						}
 

@@ -320,12 +320,19 @@ namespace App.RemoteConnections
             OnDataChanged(dataSource, EventArgs.Empty);
         }
 
-        // loads the data source again, from the start
+        // loads the data source again, from the start: while offline, from its local copy
         private static bool LoadConnectionsFromDataSource(DataSource dataSource, bool force)
         {
             if (force)
             {
                 cachedFilter = null;
+            }
+            if (LocalDataSource.IsOfflineMode)
+            {
+                connectionCache.Clear();
+                connectionCache.AddRange(LocalDataSource.GetConnections(dataSource));
+                connectionCache.Refresh();
+                return true;
             }
             return LoadDataSource(dataSource);
         }

@@ -113,6 +113,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override bool DeleteConnection(Connection connection)
         {
             connections = GetConnections();
+            if (connections == null) return false;
             var indexes = new List<int>();
             var connectionList = connections.ToList();
             foreach (var existing in connectionList)
@@ -141,6 +142,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override bool? SaveConnection(Connection connection)
         {
             connections = GetConnections();
+            if (connections == null) return false;
             var connectionList = connections.ToList();
             if (connection != null) UpdateConnectionList(connectionList, connection);
             var serialized = SerializeConnections(connectionList.ToArray());
@@ -158,7 +160,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 foreach (var container in connectionList)
                 {
-                    if (container.ConnectionType == ConnectionType.ConnectionContainer) containerIndex = connectionList.IndexOf(container);
+                    if (container.ConnectionType == ConnectionType.ConnectionContainer && container.ID == connection.ID) containerIndex = connectionList.IndexOf(container);
                 }
             }
 
