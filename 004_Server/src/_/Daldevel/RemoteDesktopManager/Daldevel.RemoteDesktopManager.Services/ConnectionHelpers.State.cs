@@ -200,7 +200,7 @@ namespace App.RemoteConnections
         private static bool ContainsGroup(string group, List<Connection> connections)
         {
             return connections.Any(c => String.Equals(c.GroupMain, group, StringComparison.OrdinalIgnoreCase))
-                || connectionCache.ToArray().Any(c => IsGroup(c, true) && String.Equals(c.GroupMain, group, StringComparison.OrdinalIgnoreCase));
+                || connectionCache.Find(c => IsGroup(c, true) && String.Equals(c.GroupMain, group, StringComparison.OrdinalIgnoreCase)) != null;
         }
 
         private static bool IsSameEntry(Connection a, Connection b)
@@ -278,7 +278,7 @@ namespace App.RemoteConnections
                 group = separator < 0 ? null : group.Substring(0, separator);
             }
             connection.Parent = String.IsNullOrEmpty(group) ? null
-                : connectionCache.ToArray().FirstOrDefault(c => c != connection && IsGroup(c, false) && String.Equals(c.GroupMain, group, StringComparison.OrdinalIgnoreCase));
+                : connectionCache.Find(c => c != connection && IsGroup(c, false) && String.Equals(c.GroupMain, group, StringComparison.OrdinalIgnoreCase));
         }
 
         private static void DetachConnection(Connection connection)
@@ -399,6 +399,14 @@ namespace App.RemoteConnections
                 foreach (Connection connection in connections)
                 {
                     this.Add(connection);
+                }
+            }
+
+            public Connection Find(Predicate<Connection> match)
+            {
+                lock (this.connections)
+                {
+                    return this.connections.Find(match);
                 }
             }
 
