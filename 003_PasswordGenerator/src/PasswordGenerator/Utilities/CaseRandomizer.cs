@@ -7,7 +7,7 @@ namespace PasswordGenerator
 		public static string RandomizeCase(string input)
 		{
 			string result = "";
-			foreach (char c in input.ToLower().ToCharArray())
+			foreach (char c in input.ToLower())
 			{
 				result += new PRNG().Next(2) > 0 ? c.ToString().ToUpper() : c.ToString();
 			}
