@@ -8,7 +8,7 @@ namespace Daldevel.AMT
         {
             Header = new HeaderModel
             {
-                Type = 19,
+                Type = (byte) MessageType.AuthenticateSession,
                 LinkPreference = 0
             };
         }

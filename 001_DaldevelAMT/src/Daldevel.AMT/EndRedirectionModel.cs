@@ -8,7 +8,7 @@ namespace Daldevel.AMT
 
         public EndRedirectionModel()
         {
-            header = new HeaderModel {Type = 18, LinkPreference = 0};
+            header = new HeaderModel {Type = (byte) MessageType.EndRedirectionSession, LinkPreference = 0};
         }
 
         public static int Length => HeaderModel.Length;

@@ -6,7 +6,7 @@ namespace Daldevel.AMT
     {
         public StartKVMRedirectionModel()
         {
-            KVMMessageType = 0x40;
+            KVMMessageType = (byte) MessageType.StartKVMRedirection;
         }
 
         public static int Length => 8;

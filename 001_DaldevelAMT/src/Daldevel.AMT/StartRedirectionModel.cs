@@ -10,7 +10,7 @@ namespace Daldevel.AMT
 
         public StartRedirectionModel()
         {
-            header = new HeaderModel {Type = 0x10, LinkPreference = 1};
+            header = new HeaderModel {Type = (byte) MessageType.StartRedirectionSession, LinkPreference = 1};
         }
 
         public static int Length => HeaderModel.Length + 4;
