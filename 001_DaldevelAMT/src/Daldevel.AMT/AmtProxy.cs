@@ -255,7 +255,7 @@ namespace Daldevel.AMT
 
             switch (method)
             {
-                case 4:
+                case DigestAuthenticator.AUTH_TYPE_DIGEST2:
                     authenticator = new DigestAuthenticator(currentSession, AmtConfiguration.Username, AmtConfiguration.Password);
                     break;
             }

@@ -11,7 +11,7 @@ namespace Daldevel.AMT
         private const string AUTH_DIGEST_METHOD = "POST";
         private const string AUTH_DIGEST_SERVICE_URI = "/RedirectionService";
 
-        private const byte AUTH_TYPE_DIGEST2 = 4;
+        internal const byte AUTH_TYPE_DIGEST2 = 4;
 
         private readonly string nc;
         private readonly SecureString password;
