@@ -18,10 +18,10 @@ namespace Daldevel.AMT
             }
             if (value.Length == 0)
             {
-                var result0 = new SecureString();
-                result0.MakeReadOnly();
+                var empty = new SecureString();
+                empty.MakeReadOnly();
 
-                return result0;
+                return empty;
             }
             var result = new SecureString();
 
