@@ -127,8 +127,8 @@ namespace Daldevel.AMT
                 for (var i = 0; i < iNonceSize; i++)
                 {
                     rng.GetBytes(buffer);
-                    var num = buffer[0] % 17;
-                    switch (num)
+                    var digit = buffer[0] % 17;
+                    switch (digit)
                     {
                         case 0:
                         case 1:
@@ -140,7 +140,7 @@ namespace Daldevel.AMT
                         case 7:
                         case 8:
                         case 9:
-                            sNonce[i] = (char)('0' + num);
+                            sNonce[i] = (char)('0' + digit);
                             break;
 
                         case 10:
@@ -149,7 +149,7 @@ namespace Daldevel.AMT
                         case 13:
                         case 14:
                         case 15:
-                            sNonce[i] = (char)('a' + (num - 10));
+                            sNonce[i] = (char)('a' + (digit - 10));
                             break;
 
                         default:
