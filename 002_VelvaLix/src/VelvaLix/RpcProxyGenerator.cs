@@ -59,17 +59,17 @@ namespace VelvaLix
 			Assembly systemCoreAssembly = typeof(Microsoft.CSharp.RuntimeBinder.RuntimeBinderException).Assembly;
 
 			Type proxyType;
-			Type genericType = typeof(T);
+			Type interfaceType = typeof(T);
 
 			lock (cacheLock)
 			{
-				if (proxyCache.ContainsKey(genericType))
+				if (proxyCache.ContainsKey(interfaceType))
 				{
-					proxyType = proxyCache[genericType];
+					proxyType = proxyCache[interfaceType];
 				}
 				else
 				{
-					if (!genericType.IsInterface)
+					if (!interfaceType.IsInterface)
 					{
 						throw new InvalidOperationException("Can't create a proxy from a type that isn't an interface");
 					}
@@ -82,8 +82,8 @@ namespace VelvaLix
 						select a.Location
 						).ToArray());
 
-					string proxyTypeName = genericType.Name + "Proxy";
-					string code = CreateClass(genericType.Namespace, proxyTypeName, genericType.Name, CreateProperties(@interface), CreateMethods(@interface));
+					string proxyTypeName = interfaceType.Name + "Proxy";
+					string code = CreateClass(interfaceType.Namespace, proxyTypeName, interfaceType.Name, CreateProperties(@interface), CreateMethods(@interface));
 
 					CompilerResults compilerResults = codeProvider.CompileAssemblyFromSource(compilerParameters, code);
 
@@ -102,12 +102,11 @@ namespace VelvaLix
 					}
 
 					proxyType = compilerResults.CompiledAssembly.GetType(proxyTypeName);
-					proxyCache.Add(genericType, proxyType);
+					proxyCache.Add(interfaceType, proxyType);
 				}
 			}
 
-			T result = (T)Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new object[] { handler, calleeID }, null);
-			return result;
+			return (T)Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new object[] { handler, calleeID }, null);
 		}
 
 		private static string CreateClass(string usingNamespace, string className, string baseInterface, string properties, string methods)
