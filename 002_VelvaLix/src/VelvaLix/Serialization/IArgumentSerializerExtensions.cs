@@ -43,24 +43,24 @@ namespace VelvaLix.Serialization
 		private static object[] GetParameterValues(MethodInfo method, object[] parameters, bool outParameters)
 		{
 			BetterTypeInfo[] betterParameters = method.GetBetterParameters();
-			List<object> outObjects = new List<object>();
+			List<object> values = new List<object>();
 
 			for (int i = 0; i < betterParameters.Length; i++)
 			{
 				BetterTypeInfo p = betterParameters[i];
 				if ((p.IsOut && outParameters) || ((!p.IsOut || p.IsRef) && !outParameters))
 				{
-					outObjects.Add(parameters[i]);
+					values.Add(parameters[i]);
 				}
 			}
 
-			return outObjects.ToArray();
+			return values.ToArray();
 		}
 
-		private static void SetParameterValues(MethodInfo method, object[] parameters, object[] newParameters, bool outParameters)
+		private static void SetParameterValues(MethodInfo method, object[] parameters, object[] values, bool outParameters)
 		{
 			BetterTypeInfo[] betterParameters = method.GetBetterParameters();
-			int outIndex = 0;
+			int valueIndex = 0;
 
 			for (int i = 0; i < betterParameters.Length; i++)
 			{
@@ -68,7 +68,7 @@ namespace VelvaLix.Serialization
 				bool @out = p.IsRef | p.IsOut;
 				if ((@out && outParameters) || ((!@out || p.IsRef) && !outParameters))
 				{
-					parameters[i] = newParameters[outIndex++];
+					parameters[i] = values[valueIndex++];
 				}
 			}
 		}
