@@ -56,7 +56,7 @@ namespace VelvaLix
 
 		public static T GetProxy<T>(IRpcProxyCallbackHandler handler, RpcInterface @interface, uint? calleeID, Logger logger)
 		{
-			Assembly systemCoreAssembly = typeof(Microsoft.CSharp.RuntimeBinder.RuntimeBinderException).Assembly;
+			Assembly microsoftCSharpAssembly = typeof(Microsoft.CSharp.RuntimeBinder.RuntimeBinderException).Assembly;
 
 			Type proxyType;
 			Type interfaceType = typeof(T);
