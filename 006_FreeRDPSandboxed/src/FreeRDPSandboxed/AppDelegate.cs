@@ -24,8 +24,8 @@ namespace FreeRDPSandboxed
 			int serverPort = 0;
 			string uid = string.Empty;
 
-			NSNotificationCenter workspace = MonoMac.AppKit.NSWorkspace.SharedWorkspace.NotificationCenter;
-			workspace.AddObserver(this, new Selector("appTerminated:"), "NSWorkspaceDidTerminateApplicationNotification", null);
+			NSNotificationCenter center = NSWorkspace.SharedWorkspace.NotificationCenter;
+			center.AddObserver(this, new Selector("appTerminated:"), "NSWorkspaceDidTerminateApplicationNotification", null);
 		
 			if (args.Length > 1) {
 				serverPort = int.Parse (args [1]);

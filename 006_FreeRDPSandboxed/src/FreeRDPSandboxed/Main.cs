@@ -12,12 +12,11 @@ namespace FreeRDPSandboxed
 		static void Main (string[] args)
 		{
 			try {
-				MonoMac.AppKit.NSApplication.Init ();
+				NSApplication.Init ();
 				NSApplication.Main (args);
 			} catch (Exception e) {
 				Console.Error.WriteLine (e);
-				Process current = Process.GetCurrentProcess ();
-				current.CloseMainWindow ();
+				Process.GetCurrentProcess ().CloseMainWindow ();
 			}
 		}
 	}
