@@ -125,7 +125,7 @@ namespace Daldevel.RemoteConnections
 			}
 		}
 
-		public string IPCContainderID
+		public string IPCContainerID
 		{
 			get;
 			set;
@@ -328,7 +328,7 @@ namespace Daldevel.RemoteConnections
 		public bool Connect()
 		{
 			this.MemoryBuffer = this.ipcContainer
-				? SharedMemoryBuffer.NewInstanceCreate(this.IPCContainderID, (this.Width*this.Height*4))
+				? SharedMemoryBuffer.NewInstanceCreate(this.IPCContainerID, (this.Width*this.Height*4))
 				: UnmanagedMemoryBuffer.NewInstance((this.Width*this.Height*4));
 
 			if (this.MemoryBuffer == null)
@@ -364,9 +364,9 @@ namespace Daldevel.RemoteConnections
 			NativeRDP.SetRedirectAllDrives(this.Instance, this.RedirectAllDrives);
 			NativeRDP.SetRedirectHomeDrive(this.Instance, this.RedirectHomeDrive);
 
-			foreach (KeyValuePair<string, string> aux in this.redirectedDrives)
+			foreach (KeyValuePair<string, string> drive in this.redirectedDrives)
 			{
-				NativeRDP.RedirectDrive(this.Instance, aux.Key, aux.Value);
+				NativeRDP.RedirectDrive(this.Instance, drive.Key, drive.Value);
 			}
 
 			NativeRDP.SetRedirectAudio(this.Instance, this.RedirectAudio, this.RedirectCapture);
@@ -475,7 +475,7 @@ namespace Daldevel.RemoteConnections
 			return IntPtr.Zero;
 		}
 
-		public void Disconnect(bool disconnecting = false)
+		public void Disconnect(bool reconnecting = false)
 		{
 			this.OnRegionUpdated = null;
 			this.running = false;

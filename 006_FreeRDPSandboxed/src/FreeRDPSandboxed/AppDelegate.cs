@@ -34,7 +34,7 @@ namespace FreeRDPSandboxed
 			}
 
 			session.IPCContainer = true;
-			session.IPCContainderID = uid;
+			session.IPCContainerID = uid;
 			session.OnConnectionLost = this.OnConnectionLost;
 
 			BaseConnectionSettings.CallTimeout = 10000;
