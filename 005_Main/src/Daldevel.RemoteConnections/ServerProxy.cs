@@ -19,18 +19,18 @@ namespace Daldevel.RemoteConnections
 
         public bool OnAuthentication(out String username, out String password, out String domain)
 		{
-			string lTSharedusername = String.Empty;
-			string lTShareddomain = String.Empty;
-			string lTSharedpassword = String.Empty;
+			string lUsername = String.Empty;
+			string lDomain = String.Empty;
+			string lPassword = String.Empty;
 			var lRetval = false;
 
 			if (AuthenticateCallback != null) {
-				lRetval = AuthenticateCallback (ref lTSharedusername, ref lTSharedpassword, ref lTShareddomain);
+				lRetval = AuthenticateCallback (ref lUsername, ref lPassword, ref lDomain);
             }
 
-			username = lTSharedusername;
-			password = lTSharedpassword;
-			domain = lTShareddomain;
+			username = lUsername;
+			password = lPassword;
+			domain = lDomain;
 			return lRetval;
 		}
 
@@ -44,18 +44,18 @@ namespace Daldevel.RemoteConnections
 
 		public bool OnGatewayAuthentication(out String username, out String password, out String domain)
 		{
-			string lTSharedusername = String.Empty;
-			string lTShareddomain = String.Empty;
-			string lTSharedpassword = String.Empty;
+			string lUsername = String.Empty;
+			string lDomain = String.Empty;
+			string lPassword = String.Empty;
 			var lRetval = false;
 
 			if (GatewayAuthenticateCallback != null) {
-				lRetval = GatewayAuthenticateCallback (ref lTSharedusername, ref lTSharedpassword, ref lTShareddomain);
+				lRetval = GatewayAuthenticateCallback (ref lUsername, ref lPassword, ref lDomain);
             }
 
-			username = lTSharedusername;
-			password = lTSharedpassword;
-			domain = lTShareddomain;
+			username = lUsername;
+			password = lPassword;
+			domain = lDomain;
 			return lRetval;
 		}
 
