@@ -117,7 +117,7 @@ namespace Daldevel.RemoteConnections
         public static extern void SetOnCursorNotifications(IntPtr instance, NewCursorCallback newCursor, FreeCursorCallback freeCursor, SetCursorCallback setCursor, DefaultCursorCallback defaultCursor);
 
         [DllImport("DaldevelRDP", EntryPoint = "csharp_freerdp_set_data_directory", CallingConvention = CallingConvention.Cdecl)]
-        public static extern void SetPaths(IntPtr instance, string home);
+        public static extern void SetDataDirectory(IntPtr instance, string home);
 
         [DllImport("DaldevelRDP", EntryPoint = "csharp_freerdp_set_redirect_all_drives", CallingConvention = CallingConvention.Cdecl)]
         public static extern void SetRedirectAllDrives(IntPtr instance, bool redirect);

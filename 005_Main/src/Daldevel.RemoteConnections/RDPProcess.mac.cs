@@ -28,7 +28,7 @@ namespace Daldevel.RemoteConnections
 		private string id;
 
 		/// <summary>
-		///     Initializes a new instance of the remote process contaniner.
+		///     Initializes a new instance of the remote process container.
 		/// </summary>
 		/// <param name="overridePath">
 		///     Optional folder holding the sandboxed executable.

@@ -345,7 +345,7 @@ namespace Daldevel.RemoteConnections
 
 			SessionsByContext.Add(this.Instance, this);
 
-			NativeRDP.SetPaths(this.Instance, Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+			NativeRDP.SetDataDirectory(this.Instance, Environment.GetFolderPath(Environment.SpecialFolder.Personal));
 			NativeRDP.SetConsoleMode(this.Instance, this.ConsoleMode, this.RestrictedAdminMode);
 
 			if (!string.IsNullOrEmpty(this.PreConnectionBlob))
