@@ -72,15 +72,15 @@ public class IServerProxyImplementation : IServerProxy
 	return (int)Convert.ChangeType(ret, typeof(int)); }
 	public void OnNewCursor(uint id, long data, int x, int y, int w, int h, int hotX, int hotY)
 	{ object[] parameters = new object[]{id, data, x, y, w, h, hotX, hotY};
-	object ret = handler.HandleCallback(this, calleeID, "IServerProxy", "OnNewCursor", parameters, System.Reflection.MethodBase.GetCurrentMethod()); }
+	handler.HandleCallback(this, calleeID, "IServerProxy", "OnNewCursor", parameters, System.Reflection.MethodBase.GetCurrentMethod()); }
 	public long OnFreeCursor(uint id)
 	{ object[] parameters = new object[]{id};
 	object ret = handler.HandleCallback(this, calleeID, "IServerProxy", "OnFreeCursor", parameters, System.Reflection.MethodBase.GetCurrentMethod());
 	return (long)Convert.ChangeType(ret, typeof(long)); }
 	public void OnSetCursor(uint id)
 	{ object[] parameters = new object[]{id};
-	object ret = handler.HandleCallback(this, calleeID, "IServerProxy", "OnSetCursor", parameters, System.Reflection.MethodBase.GetCurrentMethod()); }
+	handler.HandleCallback(this, calleeID, "IServerProxy", "OnSetCursor", parameters, System.Reflection.MethodBase.GetCurrentMethod()); }
 	public void OnDefaultCursor()
 	{ object[] parameters = new object[]{};
-	object ret = handler.HandleCallback(this, calleeID, "IServerProxy", "OnDefaultCursor", parameters, System.Reflection.MethodBase.GetCurrentMethod()); }
+	handler.HandleCallback(this, calleeID, "IServerProxy", "OnDefaultCursor", parameters, System.Reflection.MethodBase.GetCurrentMethod()); }
 }
