@@ -108,9 +108,9 @@ namespace App.RemoteConnections
 	{
 		private IAccountWebClient webClient;
 
-		internal IDataSourceWebClient c47d7d7b5e1cbd6892c95fb0bd7fbb239;
+		internal IDataSourceWebClient dataSourceClient;
 
-		private bool cda6a8a931c1cc8c93212d024022752d1;
+		private bool retryAfterRelog;
 
 		private bool IsCancelled { get; set; }
 

@@ -40,7 +40,7 @@ namespace App.RemoteConnections
 						return null;
 					}
 
-					if (cda6a8a931c1cc8c93212d024022752d1)
+					if (retryAfterRelog)
 					{
 						if (result.Result == SaveResult.UserNotLogged)
 						{
@@ -51,9 +51,9 @@ namespace App.RemoteConnections
 
 					if(result.ErrorMessage == "SQLServerError")
 					{
-						if (!cda6a8a931c1cc8c93212d024022752d1)
+						if (!retryAfterRelog)
 						{
-                            bool show = AppContext.UserNotifier.GetValue(ConnectionErrorMessages.DaldevelServerWebApiRequirement, false);
+                            AppContext.UserNotifier.GetValue(ConnectionErrorMessages.DaldevelServerWebApiRequirement, false);
 							throw new CriticalException();
 						}
 						else
@@ -103,7 +103,7 @@ namespace App.RemoteConnections
 				}
 				catch(Exception e)
 				{
-                    bool act = AppContext.ExceptionLogger.ProcessException(e);
+                    AppContext.ExceptionLogger.ProcessException(e);
 					return null;
 				}
 			}
@@ -184,13 +184,13 @@ namespace App.RemoteConnections
 
 		private InfoDataEntity<bool> CallBackupNow()
 		{
-			c47d7d7b5e1cbd6892c95fb0bd7fbb239.BackupNow();
+			dataSourceClient.BackupNow();
 			return null;
 		}
 
 		private InfoDataEntity<string[]> CallGenerateAlternateBackupCodes()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GenerateAlternateBackupCodes();
+			return dataSourceClient.GenerateAlternateBackupCodes();
 		}
 
 		private InfoDataEntity<bool> CallGenerateSendAlternateEmailValidationCode()
@@ -205,27 +205,27 @@ namespace App.RemoteConnections
 
 		private InfoDataEntity<BackupJobEntity> CallGetBackupJob()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetBackupJob();
+			return dataSourceClient.GetBackupJob();
 		}
 
 		private InfoDataEntity<string> CallGetConnectionCacheID()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetConnectionCacheID();
+			return dataSourceClient.GetConnectionCacheID();
 		}
 
 		private InfoDataEntity<string> CallGetConnectionOverridesHash()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetConnectionOverridesHash();
+			return dataSourceClient.GetConnectionOverridesHash();
 		}
 
 		private InfoDataEntity<DataSourceInfoEntity> CallGetDataSourceInfo()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetDataSourceInfo();
+			return dataSourceClient.GetDataSourceInfo();
 		}
 
 		private InfoMultipleDataEntity<DataSourceSettingHistoryEntity> CallGetDataSourceSettingHistories()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetDataSourceSettingHistories();
+			return dataSourceClient.GetDataSourceSettingHistories();
 		}
 
 		private InfoDataEntity<DuoSettingsEntity> CallGetDuoSettings()
@@ -240,113 +240,113 @@ namespace App.RemoteConnections
 
 		private InfoMultipleDataEntity<GroupInfoEntity> CallGetGroupInfos()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetGroupInfos();
+			return dataSourceClient.GetGroupInfos();
 		}
 
 		private InfoMultipleDataEntity<string> CallGetGroupNames()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetGroupNames();
+			return dataSourceClient.GetGroupNames();
 		}
 
 		private InfoMultipleDataEntity<ConnectionHistoryEntity> CallGetHistoryDeleted()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetHistoryDeleted();
+			return dataSourceClient.GetHistoryDeleted();
 		}
 
 		private InfoMultipleDataEntity<string> CallGetLoggedUserNames()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetLoggedUserNames();
+			return dataSourceClient.GetLoggedUserNames();
 		}
 
 		private InfoMultipleDataEntity<string> CallGetLogProfilers()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetLogProfilers();
+			return dataSourceClient.GetLogProfilers();
 		}
 
 		private InfoMultipleDataEntity<string> CallGetMachineNames()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetMachineNames();
+			return dataSourceClient.GetMachineNames();
 		}
 
 		private InfoMultipleDataEntity<ConnectionLogEntity> CallGetOpenedConnections()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetOpenedCOnnections();
+			return dataSourceClient.GetOpenedCOnnections();
 		}
 
 		private InfoDataEntity<string> CallGetPersonnalConnectionCacheID()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetPersonnalConnectionCacheID();
+			return dataSourceClient.GetPersonnalConnectionCacheID();
 		}
 
 		private InfoDataEntity<string> CallGetPersonnalConnections()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetPersonnalConnections();
+			return dataSourceClient.GetPersonnalConnections();
 		}
 
 		private InfoMultipleDataEntity<RepositoryEntity> CallGetRepositories()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetRepositories();
+			return dataSourceClient.GetRepositories();
 		}
 
 		private InfoMultipleDataEntity<RoleInfoEntity> CallGetRoleInfos()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetRoleInfos();
+			return dataSourceClient.GetRoleInfos();
 		}
 
 		private InfoMultipleDataEntity<RoleEntity> CallGetRoles()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetRoles();
+			return dataSourceClient.GetRoles();
 		}
 
 		private InfoMultipleDataEntity<byte[]> CallGetServerVersions()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetServerVersions();
+			return dataSourceClient.GetServerVersions();
 		}
 
 		private InfoMultipleDataEntity<RemoteCommandDefinition> CallGetRemoteCommandDefinitions()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetRemoteCommandDefinitions();
+			return dataSourceClient.GetRemoteCommandDefinitions();
 		}
 
 		private InfoMultipleDataEntity<TwoFactorAuthenticationType> CallGetTwoFactorAvailable()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetTwoFactorAvailable();
+			return dataSourceClient.GetTwoFactorAvailable();
 		}
 
 		private InfoMultipleDataEntity<TwoFactorAuthenticationType> CallGetTwoFactorSupportedType()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetTwoFactorSupportedType();
+			return dataSourceClient.GetTwoFactorSupportedType();
 		}
 
 		private InfoMultipleDataEntity<UserInfoEntity> CallGetUserInfos()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetUserInfos();
+			return dataSourceClient.GetUserInfos();
 		}
 
 		private InfoMultipleDataEntity<string> CallGetUserNames()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetUserNames();
+			return dataSourceClient.GetUserNames();
 		}
 
 		private InfoMultipleDataEntity<UserEntity> CallGetUsers()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetUsers();
+			return dataSourceClient.GetUsers();
 		}
 
 		private InfoMultipleDataEntity<string> CallGetUsersLocked()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.GetUsersLocked();
+			return dataSourceClient.GetUsersLocked();
 		}
 
 		private InfoDataEntity<bool> CallKeepAlive()
 		{
-			c47d7d7b5e1cbd6892c95fb0bd7fbb239.KeepAlive();
+			dataSourceClient.KeepAlive();
 			return null;
 		}
 
 		private InfoMultipleDataEntity<ServerUserType> CallSupportedServerUserTypes()
 		{
-			return c47d7d7b5e1cbd6892c95fb0bd7fbb239.SupportedServerUserTypes();
+			return dataSourceClient.SupportedServerUserTypes();
 		}
 
 		#region Logger
@@ -364,7 +364,7 @@ namespace App.RemoteConnections
 
 			internal SaveInfoEntity SaveLogEntry()
 			{
-				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.AddLogEntry(LogEntry.ToLogEntryEntity());
+				return Owner.dataSourceClient.AddLogEntry(LogEntry.ToLogEntryEntity());
 			}
 		}
 
@@ -376,7 +376,7 @@ namespace App.RemoteConnections
 
 			internal SaveInfoEntity SaveUser()
 			{
-				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.AddUser(User, Password);
+				return Owner.dataSourceClient.AddUser(User, Password);
 			}
 		}
 
@@ -388,7 +388,7 @@ namespace App.RemoteConnections
 
 			internal SaveInfoEntity SaveUserInfo()
 			{
-				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.AddUserInfo(UserInfo.ToUserInfoEntity(), Password);
+				return Owner.dataSourceClient.AddUserInfo(UserInfo.ToUserInfoEntity(), Password);
 			}
 		}
 
@@ -400,7 +400,7 @@ namespace App.RemoteConnections
 
 			internal SaveInfoEntity SaveNewPassword()
 			{
-				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.ChangePassword(OldPassword, NewPassword);
+				return Owner.dataSourceClient.ChangePassword(OldPassword, NewPassword);
 			}
 		}
 
@@ -412,7 +412,7 @@ namespace App.RemoteConnections
 
 			internal SaveInfoEntity SaveSecurityProvider()
 			{
-				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.ChangeSecurityProvider(Connections.ToArray(), SecuritySettings.ToDataSourceSettingsEntity());
+				return Owner.dataSourceClient.ChangeSecurityProvider(Connections.ToArray(), SecuritySettings.ToDataSourceSettingsEntity());
 			}
 		}
 
@@ -423,7 +423,7 @@ namespace App.RemoteConnections
 
 			internal DeleteInfoEntity DeleteAttachmentItem()
 			{
-				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.DeleteAttachment(((AttachmentItemEntity)Attachment).ToAttachmentItem());
+				return Owner.dataSourceClient.DeleteAttachment(((AttachmentItemEntity)Attachment).ToAttachmentItem());
 			}
 		}
 
@@ -434,7 +434,7 @@ namespace App.RemoteConnections
 
 			internal DeleteInfoEntity DeleteConnectionItem()
 			{
-				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.DeleteConnection(Connection.ID.ToString());
+				return Owner.dataSourceClient.DeleteConnection(Connection.ID.ToString());
 			}
 		}
 
@@ -445,7 +445,7 @@ namespace App.RemoteConnections
 
 			internal DeleteInfoEntity DeleteHistoryItem()
 			{
-				return Owner.c47d7d7b5e1cbd6892c95fb0bd7fbb239.DeleteDataSourceSettingHistory(HistoryId);
+				return Owner.dataSourceClient.DeleteDataSourceSettingHistory(HistoryId);
 			}
 		}
 	}
