@@ -47,7 +47,7 @@ namespace Tests.Connections
             {
                 source.SaveConnection(connection);
             }
-            DataSourceManager.Current2 = source;
+            DataSourceManager.Current = source;
             ConnectionHelpers.ResetState();
             return source;
         }
@@ -182,7 +182,7 @@ namespace Tests.Connections
         public void AnUnlicensedFileDataSourceLoadsNothing()
         {
             var file = new FileDataSource(new Connection { Name = "local" });
-            DataSourceManager.Current2 = file;
+            DataSourceManager.Current = file;
             ConnectionHelpers.ResetState();
 
             Assert.True(ConnectionHelpers.LoadDataSource(file));

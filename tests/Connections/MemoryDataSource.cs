@@ -31,7 +31,7 @@ namespace Tests.Connections
         // makes it the current data source and loads it
         public MemoryDataSource Load()
         {
-            DataSourceManager.Current2 = this;
+            DataSourceManager.Current = this;
             ConnectionHelpers.ResetState();
             ConnectionHelpers.LoadDataSource(this);
             return this;

@@ -39,7 +39,7 @@ namespace Tests.Connections
             {
                 source.SaveConnection(connection);
             }
-            DataSourceManager.Current2 = source;
+            DataSourceManager.Current = source;
             ConnectionHelpers.ResetState();
             Assert.True(ConnectionHelpers.LoadDataSource(source));
         }

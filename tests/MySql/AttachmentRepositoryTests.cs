@@ -131,7 +131,7 @@ namespace Tests.MySql
         public void SetDocumentFileStoresTheFileUnderTheEntryOfTheCurrentDataSource()
         {
             MySQLConnectionDataSource source = server.DataSource();
-            DataSourceManager.Current2 = source;
+            DataSourceManager.Current = source;
             Connection document = new Connection { Name = "manual", ConnectionType = ConnectionType.Document };
             string file = Path.Combine(Path.GetTempPath(), "manual-" + document.ID + ".pdf");
             byte[] bytes = { 37, 80, 68, 70, 0, 255 };

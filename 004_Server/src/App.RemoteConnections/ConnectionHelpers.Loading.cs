@@ -60,7 +60,7 @@ namespace App.RemoteConnections
 
                 if (connection.OfflineAction == OfflineAction.Delete)
                 {
-                    bool reloaded = LoadConnectionsFromDataSource(DataSourceManager.Current2, true);
+                    bool reloaded = LoadConnectionsFromDataSource(DataSourceManager.Current, true);
                 }
 
                 LocalDataSource.Flush();

@@ -72,7 +72,7 @@ namespace App.RemoteConnections
 				return true;
 			}
 			bool flag = LoadDataSource(CurrentDataSource);
-			if (SyncDecider.ShouldRefresh(DataSourceContext.Current2, ConnectionCache2.DefaultMode, LocalConnections))
+			if (SyncDecider.ShouldRefresh(DataSourceContext.Current, CacheSettings.DefaultMode, LocalConnections))
 			{
 				flag = LoadDataSource(CurrentDataSource);
 			}
@@ -325,11 +325,11 @@ namespace App.RemoteConnections
 			{
 				con.Document.Data = FileUtils.ReadAllBytes(file);
 				con.Document.Filename = Path.GetFileName(file);
-				SaveConnection(DataSourceContext.Current2, con);
+				SaveConnection(DataSourceContext.Current, con);
 				return;
 			}
 			EmbeddedDataInfo embeddedDataInfo = new EmbeddedDataInfo(file, string.Empty);
-			bool flag = AttachEmbeddedData(con, embeddedDataInfo, DataSourceContext.Current2);
+			bool flag = AttachEmbeddedData(con, embeddedDataInfo, DataSourceContext.Current);
 			if (!flag || con.ConnectionType != ConnectionType.FileTransfer)
 			{
 				return;
@@ -338,7 +338,7 @@ namespace App.RemoteConnections
 			if (!(con.Document.Filename == text) && !(con.Document.Filename == file))
 			{
 				con.Document.Filename = ((con.Document.DocumentDataMode == DocumentDataMode.Embedded) ? file : text);
-				SaveConnection(DataSourceContext.Current2, con);
+				SaveConnection(DataSourceContext.Current, con);
 			}
 		}
 	}

@@ -63,7 +63,7 @@ namespace App.RemoteConnections
         // the current data source: the one DataSourceManager holds
         public static DataSource CurrentDataSource
         {
-            get { return DataSourceManager.Current2; }
+            get { return DataSourceManager.Current; }
         }
 
         public static Guid DataSourceId

@@ -151,7 +151,7 @@ namespace App.RemoteConnections
         Default,
     }
 
-    public static class ConnectionCache2
+    public static class CacheSettings
     {
         public static CacheMode DefaultMode
         {

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace App.RemoteConnections
 {
-    // The app's data sources and the current one (also reached as CurrentDataSource, DataSourceContext.Current2
+    // The app's data sources and the current one (also reached as CurrentDataSource, DataSourceContext.Current
     // and GatewayConfig.CurrentDataSource).
     public static class DataSourceManager
     {
@@ -12,7 +12,7 @@ namespace App.RemoteConnections
 
         private static DataSource current;
 
-        public static DataSource Current2
+        public static DataSource Current
         {
             get { return current; }
             set
@@ -55,22 +55,22 @@ namespace App.RemoteConnections
 
     public static class DataSourceContext
     {
-        public static DataSource Current2
+        public static DataSource Current
         {
-            get { return DataSourceManager.Current2; }
+            get { return DataSourceManager.Current; }
         }
 
         // takes the saved definition of the current data source again
         public static void Refresh()
         {
-            if (DataSourceManager.Current2 == null)
+            if (DataSourceManager.Current == null)
             {
                 return;
             }
-            DataSource saved = DataSourceManager.GetDataSource(DataSourceManager.Current2.ID);
-            if (saved != null && saved != DataSourceManager.Current2)
+            DataSource saved = DataSourceManager.GetDataSource(DataSourceManager.Current.ID);
+            if (saved != null && saved != DataSourceManager.Current)
             {
-                DataSourceManager.Current2 = saved;
+                DataSourceManager.Current = saved;
             }
         }
     }

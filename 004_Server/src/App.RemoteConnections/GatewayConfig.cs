@@ -5,7 +5,7 @@ namespace App.RemoteConnections
     {
         public static DataSource CurrentDataSource
         {
-            get { return DataSourceManager.Current2; }
+            get { return DataSourceManager.Current; }
         }
 
         // the current data source is locked until it is unlocked again
