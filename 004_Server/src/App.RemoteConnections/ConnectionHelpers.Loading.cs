@@ -60,7 +60,7 @@ namespace App.RemoteConnections
 
                 if (connection.OfflineAction == OfflineAction.Delete)
                 {
-                    bool reloaded = LoadConnectionsFromDataSource(DataSourceManager.Current, true);
+                    LoadConnectionsFromDataSource(DataSourceManager.Current, true);
                 }
 
                 LocalDataSource.Flush();
@@ -79,7 +79,7 @@ namespace App.RemoteConnections
             {
                 if (cache.ContainsKey(key))
                 {
-                    bool re = cache.Remove(key);
+                    cache.Remove(key);
                 }
                 cache.Add(key, new WeakReference(session));
             }
@@ -221,7 +221,7 @@ namespace App.RemoteConnections
             {
                 try
                 {
-                    bool re = LocalDataSource.DeleteConnections(toDelete, true);
+                    LocalDataSource.DeleteConnections(toDelete, true);
                 }
                 catch (CriticalException)
                 {

@@ -15,8 +15,8 @@ namespace App.RemoteConnections
 			List<Connection> list = new List<Connection>();
 			foreach (Connection con in connections)
 			{
-				Connection con2 = PrepareConnection(con, resolveCredentials, resolveVariables, resolveVpn, true, doDecrypt, CredentialResolveMode.Local);
-				list.Add(con2);
+				Connection prepared = PrepareConnection(con, resolveCredentials, resolveVariables, resolveVpn, true, doDecrypt, CredentialResolveMode.Local);
+				list.Add(prepared);
 			}
 			return list.ToArray();
 		}
@@ -71,12 +71,12 @@ namespace App.RemoteConnections
 				MarkDirty(true);
 				return true;
 			}
-			bool flag = LoadDataSource(CurrentDataSource);
+			bool loaded = LoadDataSource(CurrentDataSource);
 			if (SyncDecider.ShouldRefresh(DataSourceContext.Current, CacheSettings.DefaultMode, LocalConnections))
 			{
-				flag = LoadDataSource(CurrentDataSource);
+				loaded = LoadDataSource(CurrentDataSource);
 			}
-			if (flag)
+			if (loaded)
 			{
 				CacheWriter.SaveState(connectionCache.GetState());
 				if (LocalDataSource.IsLoaded)
@@ -85,7 +85,7 @@ namespace App.RemoteConnections
 				}
 			}
 			AssignDataSourceIds();
-			return flag || DataManager.IsSyncingChanges;
+			return loaded || DataManager.IsSyncingChanges;
 		}
 
 		public static RefreshResult RefreshConnection(Connection connection)
@@ -106,7 +106,7 @@ namespace App.RemoteConnections
 
 		public static RefreshResult RefreshConnections(Connection[] connections)
 		{
-			bool num = RefreshDataSource();
+			bool hasRefreshed = RefreshDataSource();
 			List<Connection> list = new List<Connection>();
 			foreach (Connection connection in connections)
 			{
@@ -121,7 +121,7 @@ namespace App.RemoteConnections
 					list.Add(resolvedConnectionRefresh);
 				}
 			}
-			return new RefreshResult(num, list.ToArray());
+			return new RefreshResult(hasRefreshed, list.ToArray());
 		}
 
 		public static void Reload()
@@ -212,8 +212,7 @@ namespace App.RemoteConnections
 		{
 			string[] array = StringUtils.SplitLines(credPath);
 			List<string> list = new List<string>();
-			string[] array2 = array;
-			foreach (string text in array2)
+			foreach (string text in array)
 			{
 				if (!string.IsNullOrEmpty(text.Trim()))
 				{
@@ -329,15 +328,15 @@ namespace App.RemoteConnections
 				return;
 			}
 			EmbeddedDataInfo embeddedDataInfo = new EmbeddedDataInfo(file, string.Empty);
-			bool flag = AttachEmbeddedData(con, embeddedDataInfo, DataSourceContext.Current);
-			if (!flag || con.ConnectionType != ConnectionType.FileTransfer)
+			bool attached = AttachEmbeddedData(con, embeddedDataInfo, DataSourceContext.Current);
+			if (!attached || con.ConnectionType != ConnectionType.FileTransfer)
 			{
 				return;
 			}
-			string text = Path.GetFileName(file);
-			if (!(con.Document.Filename == text) && !(con.Document.Filename == file))
+			string fileName = Path.GetFileName(file);
+			if (!(con.Document.Filename == fileName) && !(con.Document.Filename == file))
 			{
-				con.Document.Filename = ((con.Document.DocumentDataMode == DocumentDataMode.Embedded) ? file : text);
+				con.Document.Filename = ((con.Document.DocumentDataMode == DocumentDataMode.Embedded) ? file : fileName);
 				SaveConnection(DataSourceContext.Current, con);
 			}
 		}

@@ -133,17 +133,17 @@ namespace App.RemoteConnections
 			
 			if (!string.IsNullOrEmpty(connection.VPN.ExistingGatewayID))
 			{
-				string old_vpnDc = connection.VPN.VPNCredentialConnectionID;
+				string previousVpnCredentialId = connection.VPN.VPNCredentialConnectionID;
 				VpnService.ResolveGateway(connection, connection.VPN.ExistingGatewayID);
-				CredentialService.ResolveCredential(connection, old_vpnDc, CredentialRepositoryDestination.VPN, null, CredentialResolveMode.Prompt);
+				CredentialService.ResolveCredential(connection, previousVpnCredentialId, CredentialRepositoryDestination.VPN, null, CredentialResolveMode.Prompt);
 			}
 			
 			if (!connection.RDP.PingForGateway)
 			    	return;
 			
-			bool hostC2000On = HostUtils.IsReachable(connection.GetEffectiveHost());
+			bool hostReachable = HostUtils.IsReachable(connection.GetEffectiveHost());
 			
-			if (!hostC2000On)
+			if (!hostReachable)
 				return;
 			
 			connection.RDP.GatewayProfileUsageMethod = RDPGatewayProfileUsageMethod.SpecificProfile;
@@ -381,17 +381,17 @@ namespace App.RemoteConnections
 				{
 					if (!connection.SharedTemplate)
 					{
-						ConnectionOptions opcp = new ConnectionOptions { ResetGroupName = true };
+						ConnectionOptions copyOptions = new ConnectionOptions { ResetGroupName = true };
 
 						foreach (string group in connection.Groups)
 						{
 							if (!ContainsGroup(group, connectionWithoutGroup))
 								continue;
 
-							var gc = connection.CopyWithOptions(opcp);
-							gc.GroupMain = group;
+							var groupCopy = connection.CopyWithOptions(copyOptions);
+							groupCopy.GroupMain = group;
 							
-							sortedConnections.Add(gc);
+							sortedConnections.Add(groupCopy);
 						}
 				
 						continue;

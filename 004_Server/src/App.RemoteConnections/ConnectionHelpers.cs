@@ -11,7 +11,7 @@ namespace App.RemoteConnections
 {
     public static partial class ConnectionHelpers
     {
-        private static bool AttachEmbeddedData(Connection connection, EmbeddedDataInfo info, DataSource monitor)
+        private static bool AttachEmbeddedData(Connection connection, EmbeddedDataInfo info, DataSource dataSource)
         {
             if (connection == null)
             {
@@ -21,11 +21,11 @@ namespace App.RemoteConnections
             {
                 return false;
             }
-            if (monitor == null)
+            if (dataSource == null)
             {
                 ErrorLogger.Log(LocalizedStrings.GetString(6899));
-                monitor = DataSourceManager.GetDataSource(connection.DataSourceID);
-                if (monitor == null)
+                dataSource = DataSourceManager.GetDataSource(connection.DataSourceID);
+                if (dataSource == null)
                 {
                     return false;
                 }
@@ -33,9 +33,9 @@ namespace App.RemoteConnections
 
             AttachmentItem item = AttachmentService.GetAttachmentByFilename(connection.ID.ToString(), info.SubType);
             //Remove the connection attachment if existing to avoid conflict
-            if (item != null && monitor != null )
+            if (item != null && dataSource != null )
             {
-                monitor.Attachment.RemoveByConnectionID(item);
+                dataSource.Attachment.RemoveByConnectionID(item);
             }
 
 
@@ -63,9 +63,9 @@ namespace App.RemoteConnections
             ConnectionStore.RemoveMetaData(connection);
             try
             {
-                if (monitor != null)
+                if (dataSource != null)
                 {
-                    monitor.Attachment.Add(attachment, physicaleFile);
+                    dataSource.Attachment.Add(attachment, physicaleFile);
                 }
             }
             finally
@@ -78,7 +78,7 @@ namespace App.RemoteConnections
         }
 
 
-        private static void RefreshConnections(DataSource monitor, Connection[] inputconnections)
+        private static void RefreshConnections(DataSource dataSource, Connection[] inputconnections)
         {
             SuppressAllEvents(true);
             inputconnections = PrepareConnections(inputconnections, false);
@@ -88,7 +88,7 @@ namespace App.RemoteConnections
                 inputconnections = new Connection[0];
             }
 
-            LocalDataSource.Reset(monitor, false);
+            LocalDataSource.Reset(dataSource, false);
 
             ConnectionTree.Connections.Clear();
 
@@ -106,7 +106,7 @@ namespace App.RemoteConnections
                     continue;
                 }
 
-                ConnectionInitializer.Initialize(monitor, connection);
+                ConnectionInitializer.Initialize(dataSource, connection);
 
                 connection.SetDefaultValueMetaData();
 
@@ -442,11 +442,11 @@ namespace App.RemoteConnections
             return LocalDataSource.GetConnections(dataSource);
         }
 
-        private static bool IsSourceAvailable(DataSource monitor)
+        private static bool IsSourceAvailable(DataSource dataSource)
         {
             try
             {
-                return monitor.CheckAccess();
+                return dataSource.CheckAccess();
             }
             catch (CriticalException)
             {
@@ -462,17 +462,17 @@ namespace App.RemoteConnections
             }
         }
 
-        private static bool IsSourceReachable(DataSource monitor)
+        private static bool IsSourceReachable(DataSource dataSource)
         {
-            if (monitor == null)
+            if (dataSource == null)
                 return false;
 
-            if (monitor.IsDisabled)
+            if (dataSource.IsDisabled)
                 return false;
 
             try
             {
-                return monitor.IsSourceReachable();
+                return dataSource.IsSourceReachable();
             }
             catch (CriticalException)
             {
@@ -489,13 +489,13 @@ namespace App.RemoteConnections
             }
         }
 
-        private static bool TryActivateSource(DataSource monitor)
+        private static bool TryActivateSource(DataSource dataSource)
         {
             try
             {
-				if (monitor.TryActivateSource ())
+				if (dataSource.TryActivateSource ())
 				{
-					monitor.Status = DataSource.ActiveStatus;
+					dataSource.Status = DataSource.ActiveStatus;
 					return true;				
 				}
 
