@@ -13,7 +13,7 @@ namespace App.RemoteConnections
             {
                 {
                     IDbDataParameter[] parameters = new IDbDataParameter[] { this.Database.CreateParameter(LocalizedStrings.GetString(79372), this.Database.ToDbValue(attachment.ID)) };
-                    int result = this.Database.ExecuteNonQuery(LocalizedStrings.GetString(560245), parameters);
+                    this.Database.ExecuteNonQuery(LocalizedStrings.GetString(560245), parameters);
                 }
             }
 
@@ -23,7 +23,7 @@ namespace App.RemoteConnections
         {
             {
                 IDbDataParameter[] parameters = new IDbDataParameter[] { this.Database.CreateParameter(LocalizedStrings.GetString(127166), this.Database.ToDbValue(connection.ID)) };
-                int result = this.Database.ExecuteNonQuery(LocalizedStrings.GetString(560312), transaction as IDbTransaction, parameters, -1);
+                this.Database.ExecuteNonQuery(LocalizedStrings.GetString(560312), transaction as IDbTransaction, parameters, -1);
             }
         }
 
@@ -121,7 +121,7 @@ namespace App.RemoteConnections
                 {
                     byte[] packedData = this.PackData(attachment, data);
                     IDbDataParameter[] parameters = new IDbDataParameter[] { this.Database.CreateParameter(LocalizedStrings.GetString(79372), attachment.ID), this.Database.CreateParameter(LocalizedStrings.GetString(127166), attachment.ConnectionID), this.Database.CreateParameter(LocalizedStrings.GetString(79583), JsonSerializer.Serialize(attachment)), this.Database.CreateParameter(LocalizedStrings.GetString(561430), DateTime.Now), this.Database.CreateParameter(LocalizedStrings.GetString(129342), CurrentUser.CurrentUserName), this.Database.CreateParameter(LocalizedStrings.GetString(561465), packedData), this.Database.CreateParameter(LocalizedStrings.GetString(561496), packedData.Length), this.Database.CreateParameter(LocalizedStrings.GetString(561515), Daldevel.RemoteDesktopManager.AttachmentFlags.Compressed), this.Database.CreateParameter(LocalizedStrings.GetString(80246), attachment.GroupName), this.Database.CreateParameter(LocalizedStrings.GetString(80138), attachment.SecurityGroup), this.Database.CreateParameter(LocalizedStrings.GetString(561528), attachment.IsPrivate), this.Database.CreateParameter(LocalizedStrings.GetString(561549), DataAccess.GuidToDbValue(attachment.HistoryID)), this.Database.CreateParameter(LocalizedStrings.GetString(127442), attachment.PrivateSubType) };
-                    int result = this.Database.ExecuteNonQuery(LocalizedStrings.GetString(exists ? 562318 : 561570), parameters);
+                    this.Database.ExecuteNonQuery(LocalizedStrings.GetString(exists ? 562318 : 561570), parameters);
                 }
             }
 
@@ -133,7 +133,7 @@ namespace App.RemoteConnections
             {
                 {
                     IDbDataParameter[] parameters = new IDbDataParameter[] { this.Database.CreateParameter(LocalizedStrings.GetString(127166), this.Database.ToDbValue(attachment.ConnectionID)), this.Database.CreateParameter(LocalizedStrings.GetString(79583), JsonSerializer.Serialize(attachment)), this.Database.CreateParameter(LocalizedStrings.GetString(561430), DateTime.Now), this.Database.CreateParameter(LocalizedStrings.GetString(129342), CurrentUser.CurrentUserName), this.Database.CreateParameter(LocalizedStrings.GetString(80246), attachment.GroupName), this.Database.CreateParameter(LocalizedStrings.GetString(80138), this.Database.ToDbValue(attachment.SecurityGroup)), this.Database.CreateParameter(LocalizedStrings.GetString(561528), attachment.IsPrivate), this.Database.CreateParameter(LocalizedStrings.GetString(561549), this.Database.ToDbValue(attachment.HistoryID)), this.Database.CreateParameter(LocalizedStrings.GetString(127442), attachment.PrivateSubType), this.Database.CreateParameter(LocalizedStrings.GetString(79372), this.Database.ToDbValue(attachment.ID)) };
-                    int result = this.Database.ExecuteNonQuery(LocalizedStrings.GetString(561986), parameters);
+                    this.Database.ExecuteNonQuery(LocalizedStrings.GetString(561986), parameters);
                 }
             }
 
@@ -147,7 +147,7 @@ namespace App.RemoteConnections
                 attachment.Size = data.Length;
                 attachment.Filename = System.IO.Path.GetFileName(filePath);
                 IDbDataParameter[] parameters = new IDbDataParameter[] { this.Database.CreateParameter(LocalizedStrings.GetString(127166), this.Database.ToDbValue(attachment.ConnectionID)), this.Database.CreateParameter(LocalizedStrings.GetString(79583), JsonSerializer.Serialize(attachment)), this.Database.CreateParameter(LocalizedStrings.GetString(561430), DateTime.Now), this.Database.CreateParameter(LocalizedStrings.GetString(561496), packedData.Length), this.Database.CreateParameter(LocalizedStrings.GetString(561515), Daldevel.RemoteDesktopManager.AttachmentFlags.Compressed), this.Database.CreateParameter(LocalizedStrings.GetString(129342), CurrentUser.CurrentUserName), this.Database.CreateParameter(LocalizedStrings.GetString(561465), packedData), this.Database.CreateParameter(LocalizedStrings.GetString(80246), attachment.GroupName), this.Database.CreateParameter(LocalizedStrings.GetString(80138), attachment.SecurityGroup), this.Database.CreateParameter(LocalizedStrings.GetString(561528), attachment.IsPrivate), this.Database.CreateParameter(LocalizedStrings.GetString(561549), this.Database.ToDbValue(attachment.HistoryID)), this.Database.CreateParameter(LocalizedStrings.GetString(127442), attachment.PrivateSubType), this.Database.CreateParameter(LocalizedStrings.GetString(79372), this.Database.ToDbValue(attachment.ID)) };
-                int result = this.Database.ExecuteNonQuery(LocalizedStrings.GetString(562318), parameters);
+                this.Database.ExecuteNonQuery(LocalizedStrings.GetString(562318), parameters);
             }
         }
 
@@ -168,8 +168,8 @@ namespace App.RemoteConnections
                 if (!Daldevel.Utils.DataSetUtils.IsNullOrDBNullOrEmpty(row[LocalizedStrings.GetString(81220)]))
                 {
                     {
-                        string fileName = row[LocalizedStrings.GetString(81220)].ToString();
-                        securityGroup = Daldevel.Utils.ExtensionUtils.ToGuid(fileName);
+                        string securityGroupValue = row[LocalizedStrings.GetString(81220)].ToString();
+                        securityGroup = Daldevel.Utils.ExtensionUtils.ToGuid(securityGroupValue);
                     }
                 }
 

@@ -35,7 +35,7 @@ namespace App.RemoteConnections
             this.SaveAttachment(attachment, filePath, File.ReadAllBytes(filePath));
         }
 
-        public void RemoveByConnectionID(AttachmentItem attachment)
+        public void Remove(AttachmentItem attachment)
         {
             this.DeleteAttachment(attachment);
         }

@@ -35,7 +35,7 @@ namespace App.RemoteConnections
             //Remove the connection attachment if existing to avoid conflict
             if (item != null && dataSource != null )
             {
-                dataSource.Attachment.RemoveByConnectionID(item);
+                dataSource.Attachment.Remove(item);
             }
 
 
