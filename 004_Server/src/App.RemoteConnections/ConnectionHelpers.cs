@@ -112,7 +112,7 @@ namespace App.RemoteConnections
 
                 if (connection.ConnectionType == ConnectionType.PortForwarding)
                 {
-                    SpecialConnections.DefaultMode = connection;
+                    SpecialConnections.PortForwarding = connection;
 
                 }
                 else

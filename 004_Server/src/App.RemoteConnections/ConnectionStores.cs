@@ -227,11 +227,11 @@ namespace App.RemoteConnections
 
     public static class SpecialConnections
     {
-        public static Connection DefaultMode { get; set; }
+        public static Connection PortForwarding { get; set; }
 
         public static void Reset()
         {
-            DefaultMode = null;
+            PortForwarding = null;
         }
     }
 

@@ -137,7 +137,7 @@ namespace App.RemoteConnections
 						{
 							var filePermission = NSFileManager.DefaultManager.GetAttributes(tempPathFile);
 							filePermission.PosixPermissions = 384;
-							var p = NSFileManager.DefaultManager.SetAttributes(filePermission, tempPathFile);
+							NSFileManager.DefaultManager.SetAttributes(filePermission, tempPathFile);
 
 							SshKeyFileName = tempPathFile;
 						}

@@ -177,7 +177,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override bool Connect()
         {
             webDavHelper.DirectoryName = Directory;
-            webDavHelper.CompleteDirectories = FileName ?? string.Empty;
+            webDavHelper.FileName = FileName ?? string.Empty;
             SecureString securePassword;
             if (AlwaysAskForPassword)
             {

@@ -4,20 +4,20 @@ using DaldevelProtocols;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
-    // The file of a WebDAV data source on its server: DirectoryName/CompleteDirectories, read and written whole.
+    // The file of a WebDAV data source on its server: DirectoryName/FileName, read and written whole.
     public class WebDavHelper
     {
         private IDaldevelProtocolsClient client;
 
         public string DirectoryName { get; set; }
 
-        public string CompleteDirectories { get; set; }
+        public string FileName { get; set; }
 
         public byte[] DownloadedItem { get; private set; }
 
         private string FilePath
         {
-            get { return DirectoryPath + (CompleteDirectories ?? string.Empty).Trim('/'); }
+            get { return DirectoryPath + (FileName ?? string.Empty).Trim('/'); }
         }
 
         private string DirectoryPath
