@@ -233,26 +233,26 @@ namespace App.RemoteConnections
             }
         }
 
-        private static bool CheckMaximumVersion(string minimalVersion, string updateToolTadUrl)
+        private static bool CheckMaximumVersion(string maximalVersion, string installerPath)
         {
-            if (!string.IsNullOrEmpty(minimalVersion))
+            if (!string.IsNullOrEmpty(maximalVersion))
             {
-                if (new Version(ApplicationState.ApplicationVersion.VersionNumber) > new Version(minimalVersion))
+                if (new Version(ApplicationState.ApplicationVersion.VersionNumber) > new Version(maximalVersion))
                 {
                     if (string.IsNullOrEmpty(DataSourceSettings.MaximalMacVersionMessage))
                     {
-                        ApplicationState.ExpiryReporter.ShowError(string.Format(AuthenticationMessages.DataSourceMaximalVersionCheckFailed, minimalVersion, CurrentDataSource.Name), false);
+                        ApplicationState.ExpiryReporter.ShowError(string.Format(AuthenticationMessages.DataSourceMaximalVersionCheckFailed, maximalVersion, CurrentDataSource.Name), false);
                     }
                     else
                     {
                         ApplicationState.ExpiryReporter.ShowError(DataSourceSettings.MaximalMacVersionMessage, false);
                     }
 
-                    if (!string.IsNullOrEmpty(updateToolTadUrl))
+                    if (!string.IsNullOrEmpty(installerPath))
                     {
                         try
                         {
-                            Process.Start(updateToolTadUrl);
+                            Process.Start(installerPath);
                         }
                         catch
                         {
@@ -269,7 +269,7 @@ namespace App.RemoteConnections
             return true;
         }
 
-        private static bool CheckMinimumVersion(string minimalVersion, string updateToolTadUrl)
+        private static bool CheckMinimumVersion(string minimalVersion, string installerPath)
         {
             if (!string.IsNullOrEmpty(minimalVersion))
             {
@@ -284,11 +284,11 @@ namespace App.RemoteConnections
                         ApplicationState.ExpiryReporter.ShowError(DataSourceSettings.MinimalMacVersionMessage, false);
                     }
 
-                    if (!string.IsNullOrEmpty(updateToolTadUrl))
+                    if (!string.IsNullOrEmpty(installerPath))
                     {
                         try
                         {
-                            Process.Start(updateToolTadUrl);
+                            Process.Start(installerPath);
                         }
                         catch
                         {

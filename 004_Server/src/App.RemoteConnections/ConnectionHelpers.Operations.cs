@@ -292,10 +292,10 @@ namespace App.RemoteConnections
 			{
 				return 1;
 			}
-			int num = string.Compare(StringUtils.NullToEmpty(a.GroupMain), StringUtils.NullToEmpty(b.GroupMain), StringComparison.CurrentCultureIgnoreCase);
-			if (num != 0)
+			int result = string.Compare(StringUtils.NullToEmpty(a.GroupMain), StringUtils.NullToEmpty(b.GroupMain), StringComparison.CurrentCultureIgnoreCase);
+			if (result != 0)
 			{
-				return num;
+				return result;
 			}
 			if (a.SortPriority != b.SortPriority)
 			{
@@ -303,15 +303,15 @@ namespace App.RemoteConnections
 			}
 			if (AppSettings.Defaults.UseDefaultSort)
 			{
-				num = string.Compare(StringUtils.NullToEmpty(a.NameFormatted), StringUtils.NullToEmpty(b.NameFormatted), StringComparison.CurrentCultureIgnoreCase);
-				return num;
+				result = string.Compare(StringUtils.NullToEmpty(a.NameFormatted), StringUtils.NullToEmpty(b.NameFormatted), StringComparison.CurrentCultureIgnoreCase);
+				return result;
 			}
-			num = NameComparer.CompareNames(StringUtils.NullToEmpty(a.NameFormatted), StringUtils.NullToEmpty(b.NameFormatted));
-			if (num == 0)
+			result = NameComparer.CompareNames(StringUtils.NullToEmpty(a.NameFormatted), StringUtils.NullToEmpty(b.NameFormatted));
+			if (result == 0)
 			{
 				return ((int)a.ConnectionType).CompareTo((int)b.ConnectionType);
 			}
-			return num;
+			return result;
 		}
 
 		public static void SetDocumentFile(Connection con, string file)

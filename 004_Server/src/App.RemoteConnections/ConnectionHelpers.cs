@@ -42,20 +42,20 @@ namespace App.RemoteConnections
             //Add the attachment
             AttachmentItem attachment = new AttachmentItem();
             attachment.IsPrivate = true;
-            string physicaleFile;
+            string physicalFile;
             string tmp = String.Empty;
             if (String.IsNullOrEmpty(info.Path) && info.Data != null)
             {
                 tmp = FileUtils.Combine(TempPaths.TempPath, "file.attachment");
                 File.WriteAllBytes(tmp, info.Data);
-                physicaleFile = tmp;
+                physicalFile = tmp;
 
                 attachment.Filename = String.Empty;
             }
             else
             {
-                physicaleFile = info.Path;
-                attachment.Filename = Path.GetFileName(physicaleFile);
+                physicalFile = info.Path;
+                attachment.Filename = Path.GetFileName(physicalFile);
             }
             attachment.PrivateSubType = StringUtils.NullToEmpty(info.SubType);
             attachment.ConnectionID = connection.ID;
@@ -65,7 +65,7 @@ namespace App.RemoteConnections
             {
                 if (dataSource != null)
                 {
-                    dataSource.Attachment.Add(attachment, physicaleFile);
+                    dataSource.Attachment.Add(attachment, physicalFile);
                 }
             }
             finally
@@ -288,19 +288,19 @@ namespace App.RemoteConnections
                 }
             }
 
-            foreach (Connection gsdv in source)
+            foreach (Connection groupEntry in source)
             {
-                if (!gsdv.SecurityGroupInherited)
+                if (!groupEntry.SecurityGroupInherited)
                 {
                     continue;
                 }
 
-                if (CurrentUser.AllowUserViewSecurityGroup(gsdv.SecurityGroup, secgroupIDs))
+                if (CurrentUser.AllowUserViewSecurityGroup(groupEntry.SecurityGroup, secgroupIDs))
                 {
                     continue;
                 }
 
-                RefreshConnectionWithParents(gsdv, final, false);
+                RefreshConnectionWithParents(groupEntry, final, false);
             }
 
             return final.ToArray();
