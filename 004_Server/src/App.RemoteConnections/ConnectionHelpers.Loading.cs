@@ -146,11 +146,11 @@ namespace App.RemoteConnections
 
         private static void SortConnections(List<Connection> source)
         {
-            Comparison<Connection> PerformSort = DefaultSort ?? new Comparison<Connection>(CompareConnections);
+            Comparison<Connection> comparison = DefaultSort ?? new Comparison<Connection>(CompareConnections);
 
             try
             {
-                source.Sort(PerformSort);
+                source.Sort(comparison);
                 CountConnections();
             }
             catch (Exception ex)

@@ -42,17 +42,17 @@ namespace App.RemoteConnections
 			if (ArrayUtils.IsNullOrEmpty(connection.AlternateHostList))
 				return true;
 
-			var ls = new List<string>();
+			var hosts = new List<string>();
 			if (!string.IsNullOrEmpty(connection.HostFull))
-				ls.Add(connection.HostFull);
+				hosts.Add(connection.HostFull);
 
-			foreach (var s in connection.AlternateHostList)
+			foreach (var host in connection.AlternateHostList)
 			{
-				if (!string.IsNullOrEmpty(s))
-					ls.Add(s);
+				if (!string.IsNullOrEmpty(host))
+					hosts.Add(host);
 			}
 
-			if (ls.Count < 2)
+			if (hosts.Count < 2)
 				return true;
 
 			return true;
@@ -233,12 +233,12 @@ namespace App.RemoteConnections
 
 		private static void RefreshPrivateKeySupport(Connection connection)
 		{
-			PrivateKeyHandler sshType = HostResolver.Find(connection);
+			PrivateKeyHandler handler = HostResolver.Find(connection);
 
-			if (sshType == null || !sshType.SupportPrivateKey)
+			if (handler == null || !handler.SupportPrivateKey)
 				return;
 
-			sshType.RefreshPrivateKeySupport(connection);
+			handler.RefreshPrivateKeySupport(connection);
 		}
 		
 		private static void FormatHostUserName(Connection connection)

@@ -176,8 +176,8 @@ namespace App.RemoteConnections
                 return null;
             }
 
-            ConnectionTypeInfo openconnection = ConnectionTypeRegistry.GetOpenConnection(connection.ConnectionType, connection.ConnectionSubType);
-            if (openconnection == null)
+            ConnectionTypeInfo opener = ConnectionTypeRegistry.GetOpenConnection(connection.ConnectionType, connection.ConnectionSubType);
+            if (opener == null)
             {
                 return null;
             }

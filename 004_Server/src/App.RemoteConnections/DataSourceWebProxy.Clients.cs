@@ -106,7 +106,7 @@ namespace App.RemoteConnections
 
 	public sealed partial class DataSourceWebProxy
 	{
-		private IAccountWebClient webClient;
+		private IAccountWebClient accountClient;
 
 		internal IDataSourceWebClient dataSourceClient;
 

@@ -195,12 +195,12 @@ namespace App.RemoteConnections
 
 		private InfoDataEntity<bool> CallGenerateSendAlternateEmailValidationCode()
 		{
-			return webClient.GenerateSendAlternateEmailValidationCode();
+			return accountClient.GenerateSendAlternateEmailValidationCode();
 		}
 
 		private InfoDataEntity<AccountInfoEntity> CallGetAccountInfo()
 		{
-			return webClient.GetAccountInfo();
+			return accountClient.GetAccountInfo();
 		}
 
 		private InfoDataEntity<BackupJobEntity> CallGetBackupJob()
@@ -230,12 +230,12 @@ namespace App.RemoteConnections
 
 		private InfoDataEntity<DuoSettingsEntity> CallGetDuoSettings()
 		{
-			return webClient.GetDuoSettings();
+			return accountClient.GetDuoSettings();
 		}
 
 		private InfoDataEntity<bool> CallGetForcePublicIPValidation()
 		{
-			return webClient.GetForcePublicIPValidation();
+			return accountClient.GetForcePublicIPValidation();
 		}
 
 		private InfoMultipleDataEntity<GroupInfoEntity> CallGetGroupInfos()
