@@ -228,7 +228,7 @@ namespace App.RemoteConnections
                     SetSourcesReadOnlyState(true);
                     dataSource.IsDisabled = true;
                     IsReady = false;
-                    cachedFilter = null;
+                    loadedDataSourceId = null;
                 }
             }
         }
@@ -334,14 +334,14 @@ namespace App.RemoteConnections
                 List<Connection> toDelete = null;
                 try
                 {
-                    bool dataSourceHasChanged = cachedFilter != dataSource.ID.ToString();
+                    bool dataSourceHasChanged = loadedDataSourceId != dataSource.ID.ToString();
 
                     if (LocalDataSource.IsOfflineMode)
                     {
                         if (!isLoading && dataSourceHasChanged || (connectionCache == null || connectionCache.Count == 0))
                         {
                             SetSourcesReadOnlyState(true);
-                            cachedFilter = string.Empty;
+                            loadedDataSourceId = string.Empty;
                             return LoadConnectionsFromDataSource(dataSource, true);
                         }
                         else
@@ -420,7 +420,7 @@ namespace App.RemoteConnections
                 }
                 finally
                 {
-                    cachedFilter = dataSource.ID.ToString();
+                    loadedDataSourceId = dataSource.ID.ToString();
                     if (connectionCache != null)
                     {
                         Connection[] forGroupCount = new Connection[] { };

@@ -146,7 +146,7 @@ namespace App.RemoteConnections
 
 		public static void ResetState()
 		{
-			cachedFilter = null;
+			loadedDataSourceId = null;
 			CurrentDataSource.Reset();
 			SystemHelper.ResetState();
 		}

@@ -17,7 +17,7 @@ namespace App.RemoteConnections
 
         private static bool isLoading = true;
 
-        private static string cachedFilter;
+        private static string loadedDataSourceId;
 
         private static bool isDirty;
 
@@ -325,7 +325,7 @@ namespace App.RemoteConnections
         {
             if (force)
             {
-                cachedFilter = null;
+                loadedDataSourceId = null;
             }
             if (LocalDataSource.IsOfflineMode)
             {

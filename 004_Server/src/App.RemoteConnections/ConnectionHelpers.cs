@@ -528,9 +528,7 @@ namespace App.RemoteConnections
 
         private static bool IsTabbedOpenMode(OpenConnectionMode mode)
         {
-            bool result = ( mode == OpenConnectionMode.New || mode == OpenConnectionMode.ExplorerDuplicate || mode == OpenConnectionMode.ExplorerDuplicateFloating );
-
-            return result;
+            return mode == OpenConnectionMode.New || mode == OpenConnectionMode.ExplorerDuplicate || mode == OpenConnectionMode.ExplorerDuplicateFloating;
         }
 
         private static void ApplyOpenParameters(OpenConnectionParameter parameter, OpenOptions openConnectionParam)
