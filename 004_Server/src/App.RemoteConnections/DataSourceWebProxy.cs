@@ -45,7 +45,7 @@ namespace App.RemoteConnections
 						if (result.Result == SaveResult.UserNotLogged)
 						{
                             DataSource.IsLogged = false;
-							return DoOnFalse(func, error);
+							return RelogAndRetry(func, error);
 						}
 					}
 
@@ -58,7 +58,7 @@ namespace App.RemoteConnections
 						}
 						else
 						{
-							return DoOnFalse(func, error);
+							return RelogAndRetry(func, error);
 						}
 					}
 					return result;
@@ -91,7 +91,7 @@ namespace App.RemoteConnections
 
 				try
 				{
-					return DoOnFalse(func, error);	
+					return RelogAndRetry(func, error);	
 				}
 				catch (AbortException)
 				{
@@ -158,7 +158,7 @@ namespace App.RemoteConnections
             ConnectionNotifier.LogError(string.Format("Analyse catch error result {0}", error));
         }
 
-        private T DoOnFalse<T> (ResultDelegate<T> func, string error)  where T : BaseResultEntity
+        private T RelogAndRetry<T> (ResultDelegate<T> func, string error)  where T : BaseResultEntity
 		{
 			Thread.Sleep(300);
 			Application.DoEvents();
