@@ -9,8 +9,8 @@ namespace App.RemoteConnections
 	// Describes and identifies the machine the app runs on.
 	public static class InfoHelper
 	{
-		// Normalize: an identifier reduced to its letters, digits and dashes, in capitals
-		public static string c869b2a4a709c89ba4a077b491365c30f (string value)
+		// an identifier reduced to its letters, digits and dashes, in capitals
+		public static string Normalize (string value)
 		{
 			if (value == null) {
 				return string.Empty;
@@ -24,14 +24,14 @@ namespace App.RemoteConnections
 			return text.ToString ().Trim ('-');
 		}
 
-		// GetDescription: the machine's name and its operating system
-		public static string cfdcf2267db15ffe60950935a4a25b59e ()
+		// the machine's name and its operating system
+		public static string GetDescription ()
 		{
 			return string.Format ("{0} ({1})", Environment.MachineName, Environment.OSVersion.VersionString);
 		}
 
-		// GetIdentifier: a GUID drawn from the machine's name and the hardware addresses of its network interfaces
-		public static string c179822b446af3575a4627f5625d239a7 ()
+		// a GUID drawn from the machine's name and the hardware addresses of its network interfaces
+		public static string GetIdentifier ()
 		{
 			var source = new StringBuilder (Environment.MachineName);
 			var addresses = NetworkInterface.GetAllNetworkInterfaces ()
@@ -46,7 +46,7 @@ namespace App.RemoteConnections
 			using (var sha = SHA256.Create ()) {
 				hash = sha.ComputeHash (Encoding.UTF8.GetBytes (source.ToString ()));
 			}
-			return c869b2a4a709c89ba4a077b491365c30f (new Guid (hash.Take (16).ToArray ()).ToString ());
+			return Normalize (new Guid (hash.Take (16).ToArray ()).ToString ());
 		}
 	}
 }

@@ -54,17 +54,17 @@ namespace App.RemoteConnections
 
 		public string Normalize (string value)
 		{
-			return InfoHelper.c869b2a4a709c89ba4a077b491365c30f (value);
+			return InfoHelper.Normalize (value);
 		}
 
 		public string GetDescription ()
 		{
-			return InfoHelper.cfdcf2267db15ffe60950935a4a25b59e ();
+			return InfoHelper.GetDescription ();
 		}
 
 		public string GetIdentifier ()
 		{
-			return InfoHelper.c179822b446af3575a4627f5625d239a7 ();
+			return InfoHelper.GetIdentifier ();
 		}
 	}
 }
