@@ -108,12 +108,12 @@ namespace App.RemoteConnections {
 		// Methods
 		public void Close() {
 			this.Logout();
-			this.Dispose2(true);
+			this.Dispose(true);
 		}
 		
 		public void Dispose() {
 			this.Logout();
-			this.Dispose2(true);
+			this.Dispose(true);
 		}
 		
 		public string GetDomain(Guid passwordId, string vaultKey) {
@@ -223,7 +223,7 @@ namespace App.RemoteConnections {
 			return (credential != null);
 		}
 		
-		protected virtual void Dispose2(bool disposing) {
+		protected virtual void Dispose(bool disposing) {
 			if (this.IsLoggedOn) {
 				bool loggedOut = this.client.Logout(ref this.errorMessage, ref this.resultFlag, this.sessionToken);
 			}

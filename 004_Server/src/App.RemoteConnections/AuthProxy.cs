@@ -15,7 +15,7 @@ namespace App.RemoteConnections
             get { return client; }
         }
 
-        public bool CanEvaluatePolicy2(bool useBiometrics, out bool hasDetails, out int code, out string message, out string reason)
+        public bool CanEvaluatePolicy(bool useBiometrics, out bool hasDetails, out int code, out string message, out string reason)
         {
             var messageType = useBiometrics ?
                                                     LocalAuthenticationMessageType.CanEvaluatePolicyWithBiometrics :
@@ -56,7 +56,7 @@ namespace App.RemoteConnections
             }
         }
 
-        public bool EvaluatePolicy2(
+        public bool EvaluatePolicy(
             bool useBiometrics,
             string localizedReason,
             string fallbackTitle,

@@ -18,7 +18,7 @@ namespace App.RemoteConnections
                 return new AuthResult(false, false, 0, string.Empty, string.Empty);
 
             bool hasDetails; int code; string message; string reason;
-            bool succeeded = helper.Proxy.CanEvaluatePolicy2(useBiometrics, out hasDetails, out code, out message, out reason);
+            bool succeeded = helper.Proxy.CanEvaluatePolicy(useBiometrics, out hasDetails, out code, out message, out reason);
             return new AuthResult(succeeded, hasDetails, code, message, reason);
         }
 
@@ -28,7 +28,7 @@ namespace App.RemoteConnections
                 return new AuthResult(false, false, 0, string.Empty, string.Empty);
 
             bool hasDetails; int code; string message; string reason;
-            bool succeeded = helper.Proxy.EvaluatePolicy2(useBiometrics, localizedReason, fallbackTitle, out hasDetails, out code, out message, out reason);
+            bool succeeded = helper.Proxy.EvaluatePolicy(useBiometrics, localizedReason, fallbackTitle, out hasDetails, out code, out message, out reason);
             return new AuthResult(succeeded, hasDetails, code, message, reason);
         }
 
