@@ -106,8 +106,8 @@ namespace Tests.ViewHelpers
 
 			Assert.Equal(new[] { user, masked, password }, main.GetAllDomElements<DomHtmlInputElement>());
 			Assert.Equal(new DomElement[] { form, user, masked }, mainDocument.DescendantNodes<DomElement>());
-			Assert.Equal(new[] { "text", "secret", "password" }, main.GetAllDomElements<DomHtmlInputElement>().Select(e => e.GetElementValue()));
-			Assert.Equal(string.Empty, ((DomHtmlElement)null).GetElementValue());
+			Assert.Equal(new[] { "text", "secret", "password" }, main.GetAllDomElements<DomHtmlInputElement>().Select(e => e.GetElementType()));
+			Assert.Equal(string.Empty, ((DomHtmlElement)null).GetElementType());
 			Assert.True(main.IsDescendantFrame(child));
 			Assert.False(child.IsDescendantFrame(main));
 			Assert.Empty(new WebFrame().GetAllDomElements<DomElement>());

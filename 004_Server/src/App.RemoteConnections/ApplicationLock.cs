@@ -124,16 +124,16 @@ namespace App.RemoteConnections
             return true;
         }
         
-        static void GetVersionStamp(out string promptMessage)
+        static void GetVersionStamp(out string versionStamp)
         {
-            promptMessage = string.Empty;
+            versionStamp = string.Empty;
             if (AppSettings.Defaults.DataSources.Length == 0)
                 return;
             
             LockStateStore.VersionStamp = AppSettings.Defaults.DataSources[0].VersionStamp;
             if (string.IsNullOrEmpty(LockStateStore.VersionStamp))
                 return;
-            promptMessage = LockStateStore.VersionStamp;
+            versionStamp = LockStateStore.VersionStamp;
         }
 
         static bool AuthenticateBiometry()
@@ -141,7 +141,7 @@ namespace App.RemoteConnections
             if (!LockStateStore.IsBiometryRequired)
                 return true;
 
-            if (AttemptLimiter.CurrentVersion() >= AttemptLimiter.RequiredVersion)
+            if (MacOSVersion.CurrentVersion() >= MacOSVersion.RequiredVersion)
             {
                 var availability = AuthenticationGate.CanEvaluatePolicy(true);
                 if (availability.Succeeded)
@@ -214,14 +214,14 @@ namespace App.RemoteConnections
 
         static bool AuthenticateCredentials(string promptMessage)
         {
-            GetVersionStamp(out string sExtensionName);
+            GetVersionStamp(out string versionStamp);
 
-            if (string.IsNullOrEmpty(sExtensionName)) return true;
+            if (string.IsNullOrEmpty(versionStamp)) return true;
 
             LockStateStore.IsLocked = true;
 
 
-            if (LockStateStore.IsUserAuthentication(sExtensionName))
+            if (LockStateStore.IsUserAuthentication(versionStamp))
             {
                 return LockStateStore.AuthenticateUser(System.Environment.UserName, promptMessage);
             }

@@ -235,7 +235,7 @@ namespace App.RemoteConnections
             return arr;
         }
 
-        public static string GetElementValue(this DomHtmlElement element)
+        public static string GetElementType(this DomHtmlElement element)
         {
             if (element == null)
                 return string.Empty;

@@ -3,7 +3,7 @@ namespace Services.Core
     using System;
 
     // Biometric authentication needs macOS Sierra (10.12) or higher.
-    public static class AttemptLimiter
+    public static class MacOSVersion
     {
         public static readonly Version RequiredVersion = new Version(10, 12);
 
