@@ -16,7 +16,7 @@ namespace App.RemoteConnections
 			SecRecord record=FindRecord(name,out query);
 			if(record!=null)
 			{
-				SecStatusCode res=MonoMac.Security.SecKeyChain.Remove(record);
+				MonoMac.Security.SecKeyChain.Remove(record);
 			}
 		}
 
@@ -26,22 +26,20 @@ namespace App.RemoteConnections
 			var list=new List<KeychainPasswordEntry>();
 			if(all!=null)
 			{
-				NSDictionary[] nSDictionary=NSArray.ArrayFromHandle<NSDictionary>(((NSObject)all).Handle);
-				NSDictionary[] array=nSDictionary;
+				NSDictionary[] array=NSArray.ArrayFromHandle<NSDictionary>(all.Handle);
 				foreach(NSDictionary element in array)
 				{
-					NSString name=((NSObject)element).ValueForKey((NSString)labelKey)as NSString;
-					if(name!=(NSString)null)
+					NSString name=element.ValueForKey(labelKey)as NSString;
+					if(name!=null)
 					{
 						list.Add(new KeychainPasswordEntry
 						{
-							Name=((object)name).ToString()
+							Name=name.ToString()
 						});
 					}
 				}
 			}
-			List<KeychainStore.KeychainPasswordEntry> list2=list;
-			list2.Sort((first,second)=>string.Compare(first.Name,second.Name));
+			list.Sort((first,second)=>string.Compare(first.Name,second.Name));
 			return list.ToArray();
 		}
 
@@ -56,11 +54,11 @@ namespace App.RemoteConnections
 				return false;
 			}
 			userName=record.Account;
-			if(record.ValueData!=(NSData)null)
+			if(record.ValueData!=null)
 			{
 				try
 				{
-					password=((object)NSString.FromData(record.ValueData,NSStringEncoding.UTF8)).ToString();
+					password=NSString.FromData(record.ValueData,NSStringEncoding.UTF8).ToString();
 				}
 				catch(Exception ex)
 				{
@@ -86,7 +84,7 @@ namespace App.RemoteConnections
 			SecRecord record=FindRecord(query);
 			if(record!=null)
 			{
-				SecStatusCode res0=MonoMac.Security.SecKeyChain.Remove(record);
+				MonoMac.Security.SecKeyChain.Remove(record);
 			}
 			query=CreateGenericQuery(name);
 			record=FindRecord(query);
@@ -280,7 +278,7 @@ namespace App.RemoteConnections
 				}
 				if(credential==null)
 				{
-					bool b=AppContext.UserNotifier.Notify(ConnectionErrorMessages.CredentialNotFound,false);
+					AppContext.UserNotifier.Notify(ConnectionErrorMessages.CredentialNotFound,false);
 					return obj;
 				}
 				obj.Domain=credential.Domain;
