@@ -159,7 +159,7 @@ namespace App.RemoteConnections
                             if (string.IsNullOrEmpty(message))
                                 message = ConnectionErrorMessages.BiometryAuthenticationFailed;
 
-                            var shown = AppContext.UserNotifier.ShowError(message, evaluation.Reason, false);
+                            AppContext.UserNotifier.ShowError(message, evaluation.Reason, false);
                         }
                         return false;
                     }
@@ -188,7 +188,7 @@ namespace App.RemoteConnections
                             if (string.IsNullOrEmpty(message))
                                 message = ConnectionErrorMessages.FailedToUnlockBiometryAuthentication;
 
-                            var shown = AppContext.UserNotifier.ShowError(message, unlock.Reason, false);
+                            AppContext.UserNotifier.ShowError(message, unlock.Reason, false);
                         }
                         return false;
                     }
@@ -196,14 +196,14 @@ namespace App.RemoteConnections
                     var error = availability.Message;
                     if (string.IsNullOrEmpty(error))
                         error = ConnectionErrorMessages.CantAuthenticateWithBiometrics;
-                    var displayed = AppContext.UserNotifier.ShowError(error, availability.Reason, false);
+                    AppContext.UserNotifier.ShowError(error, availability.Reason, false);
 
                     return false;
                 }
             }
             else
             {
-                var shown = AppContext.UserNotifier.ShowError(
+                AppContext.UserNotifier.ShowError(
                     ConnectionErrorMessages.BiometryAuthenticationIsOnlyAvailableOnMacOSSierraOrHigher,
                     false
                     );

@@ -60,9 +60,7 @@ namespace App.RemoteConnections {
 			}
 			catch (Exception ex) {
 				ConnectionNotifier.LogError(ex, true);
-				string message = ex.Message;
-				bool isUserAction = false;
-				bool shown = AppContext.UserNotifier.ShowError(message, isUserAction);
+				AppContext.UserNotifier.ShowError(ex.Message, false);
 			}
 			if (credentials == null) {
 				return;
@@ -184,9 +182,7 @@ namespace App.RemoteConnections {
 			if (!String.IsNullOrEmpty(vaultKey)) {
 				record = this.client.GetPrivatePasswordGuid(ref this.errorMessage, ref this.resultFlag, this.sessionToken, this.certificate.Thumbprint, passwordId, vaultKey);
 				if (!String.IsNullOrEmpty(this.errorMessage)) {
-					string message = this.errorMessage;
-					bool isUserAction = false;
-					bool shown = AppContext.UserNotifier.ShowError(message, isUserAction);
+					AppContext.UserNotifier.ShowError(this.errorMessage, false);
 					ConnectionNotifier.LogError(this.errorMessage);
 					return null;
 				}
@@ -194,9 +190,7 @@ namespace App.RemoteConnections {
 			if ((record == null) || String.IsNullOrEmpty(record.username)) {
 				record = this.client.GetPasswordGuid(ref this.errorMessage, ref this.resultFlag, this.sessionToken, this.certificate.Thumbprint, passwordId);
 				if (!String.IsNullOrEmpty(this.errorMessage)) {
-					string message = this.errorMessage;
-					bool isUserAction = false;
-					bool shown = AppContext.UserNotifier.ShowError(message, isUserAction);
+					AppContext.UserNotifier.ShowError(this.errorMessage, false);
 					ConnectionNotifier.LogError(this.errorMessage);
 					return null;
 				}
@@ -225,7 +219,7 @@ namespace App.RemoteConnections {
 		
 		protected virtual void Dispose(bool disposing) {
 			if (this.IsLoggedOn) {
-				bool loggedOut = this.client.Logout(ref this.errorMessage, ref this.resultFlag, this.sessionToken);
+				this.client.Logout(ref this.errorMessage, ref this.resultFlag, this.sessionToken);
 			}
 		}
 		
@@ -233,9 +227,7 @@ namespace App.RemoteConnections {
 			try {
 				if (!String.IsNullOrEmpty(this.connection.AuthAnvilPasswordServerCertificatePathMac)) {
 					if (!File.Exists(this.connection.AuthAnvilPasswordServerCertificatePathMac)) {
-						string message = ConnectionErrorMessages.CertificateFileDoesntExist;
-						bool isUserAction = false;
-						bool shown = AppContext.UserNotifier.ShowError(message, isUserAction);
+						AppContext.UserNotifier.ShowError(ConnectionErrorMessages.CertificateFileDoesntExist, false);
 						return null;
 					}
 				}
@@ -246,9 +238,7 @@ namespace App.RemoteConnections {
 			}
 			catch (Exception ex) {
 				ConnectionNotifier.LogError(ex, true);
-				string message = ConnectionErrorMessages.InvalidCertificate;
-				bool isUserAction = false;
-				bool shown = AppContext.UserNotifier.ShowError(message, isUserAction);
+				AppContext.UserNotifier.ShowError(ConnectionErrorMessages.InvalidCertificate, false);
 			}
 			return null;
 		}
@@ -262,9 +252,7 @@ namespace App.RemoteConnections {
 			}
 			catch (Exception ex) {
 				ConnectionNotifier.LogError(ex, true);
-				string text = ConnectionErrorMessages.UnableToConnectToTheSpecifiedURL;
-				bool isUserAction = false;
-				bool shown = AppContext.UserNotifier.ShowError(text, isUserAction);
+				AppContext.UserNotifier.ShowError(ConnectionErrorMessages.UnableToConnectToTheSpecifiedURL, false);
 				return false;
 			}
 			if (String.IsNullOrEmpty(this.sessionToken)) {
@@ -275,8 +263,7 @@ namespace App.RemoteConnections {
 		
 		private void Logout() {
 			if (this.IsLoggedOn) {
-				bool loggedOut = false;
-				loggedOut = this.client.Logout(ref this.errorMessage, ref this.resultFlag, this.sessionToken);
+				this.client.Logout(ref this.errorMessage, ref this.resultFlag, this.sessionToken);
 				this.sessionToken = null;
 			}
 		}

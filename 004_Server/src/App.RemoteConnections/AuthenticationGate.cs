@@ -97,7 +97,7 @@ namespace App.RemoteConnections
             helperProcess.Exited += OnHelperExited;
 
             TcpClient client = null;
-            var asyncResult = tcpListener.BeginAcceptTcpClient(result =>
+            tcpListener.BeginAcceptTcpClient(result =>
             {
                 var listener = (TcpListener)result.AsyncState;
                 try
@@ -114,7 +114,7 @@ namespace App.RemoteConnections
                 }
             }, tcpListener);
 
-            bool signaled = acceptedEvent.WaitOne(TimeSpan.FromSeconds(5));
+            acceptedEvent.WaitOne(TimeSpan.FromSeconds(5));
             tcpListener.Stop();
 
             if (!connected)
