@@ -26,7 +26,6 @@ namespace App.RemoteConnections {
 		
 		private string sessionToken;
 		
-		// Methods
 		public AuthAnvilPasswordProvider(CredentialsConnection credentialsConnection) {
 			this.connection = credentialsConnection;
 			if (this.connection.UseMyAccountSettings) {
@@ -84,7 +83,6 @@ namespace App.RemoteConnections {
 			this.connection.AuthAnvilPasswordServerPrivateVaultKey = credentials.PrivateVaultKey;
 		}
 		
-		// Properties
 		public bool IsLoggedOn {
 			get {
 				bool isLoggedOn;
@@ -103,7 +101,6 @@ namespace App.RemoteConnections {
 			}
 		}
 		
-		// Methods
 		public void Close() {
 			this.Logout();
 			this.Dispose(true);

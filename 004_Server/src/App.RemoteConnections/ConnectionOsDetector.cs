@@ -11,7 +11,6 @@ namespace App.RemoteConnections {
 		
 		private static readonly List<string> platforms;
 		
-		// Constructors
 		static ConnectionOsDetector() {
 			platforms = new List<string>();
 			platforms.AddRange(new string[] {
@@ -66,14 +65,12 @@ namespace App.RemoteConnections {
                         LocalizedStrings.GetString(593542)});
 		}
 		
-		// Properties
 		public static string[] SupportedPlatforms {
 			get {
 				return platforms.ToArray();
 			}
 		}
 		
-		// Methods
 		public static bool IsWindowsConnection(Connection connection) {
 			if (connection == null) {
 				return false;

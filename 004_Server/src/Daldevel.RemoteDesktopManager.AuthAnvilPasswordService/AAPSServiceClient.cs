@@ -64,7 +64,6 @@ namespace Daldevel.RemoteDesktopManager.AuthAnvilPasswordService {
 		
 		public const string ContractNamespace = "http://tempuri.org/";
 		
-		// Methods
 		public AAPSServiceClient(string endpointConfigurationName, string remoteAddress)
 			: base(CreateBinding(endpointConfigurationName, remoteAddress), new EndpointAddress(remoteAddress)) {
 		}
