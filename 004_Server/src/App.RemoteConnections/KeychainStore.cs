@@ -252,7 +252,7 @@ namespace App.RemoteConnections
 
 		public IResolvedCredential GetCredentials(CredentialsConnection connection)
 		{
-			var obj=new ResolvedCredential
+			var resolved=new ResolvedCredential
 			{
 				Result=false
 			};
@@ -260,14 +260,14 @@ namespace App.RemoteConnections
 			{
 				if(!provider.IsLoggedOn)
 				{
-					return obj;
+					return resolved;
 				}
 				if(string.IsNullOrEmpty(connection.AuthAnvilPasswordServerPasswordGuid))
 				{
 					connection.AuthAnvilPasswordServerPasswordGuid=ResolvePasswordGuid(connection);
 					if(string.IsNullOrEmpty(connection.AuthAnvilPasswordServerPasswordGuid))
 					{
-						return obj;
+						return resolved;
 					}
 				}
 				StoredCredential credential=null;
@@ -279,14 +279,14 @@ namespace App.RemoteConnections
 				if(credential==null)
 				{
 					AppContext.UserNotifier.Notify(ConnectionErrorMessages.CredentialNotFound,false);
-					return obj;
+					return resolved;
 				}
-				obj.Domain=credential.Domain;
-				obj.UserName=credential.UserName;
-				obj.Password=credential.Password;
+				resolved.Domain=credential.Domain;
+				resolved.UserName=credential.UserName;
+				resolved.Password=credential.Password;
 			}
-			obj.Result=true;
-			return obj;
+			resolved.Result=true;
+			return resolved;
 		}
 
 		public bool ContainsPassword(string name)
