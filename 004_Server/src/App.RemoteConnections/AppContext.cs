@@ -179,14 +179,14 @@ namespace App.RemoteConnections
         }
     }
 
-    public static class MessageFormatter
+    public static class MessageLogger
     {
         public static bool LogWhenErrorIsCatched
         {
             get { return AppSettings.Defaults.IsDebug(DebugLevel.Full); }
         }
 
-        public static void Format(string message, DebugLevel level)
+        public static void Log(string message, DebugLevel level)
         {
             AppContext.ExceptionLogger.LogMessage(message, level, true);
         }

@@ -438,7 +438,7 @@ namespace App.RemoteConnections
                 return null;
             }
 
-            MessageFormatter.Format(LocalizedStrings.GetString(7123), DebugLevel.DataSource);
+            MessageLogger.Log(LocalizedStrings.GetString(7123), DebugLevel.DataSource);
             return LocalDataSource.GetConnections(dataSource);
         }
 

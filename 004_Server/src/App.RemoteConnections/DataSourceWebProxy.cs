@@ -25,12 +25,12 @@ namespace App.RemoteConnections
 				return null;
 			}
 			string error = "Error getting remote value";
-			if(MessageFormatter.LogWhenErrorIsCatched)
+			if(MessageLogger.LogWhenErrorIsCatched)
 			{
 				error += string.Format("(Invoke : {0})", ReflectionUtils.ExtractDelegateMethodName(func));	
 			}
 
-			using (MessageFormatter.Start(error, true, ProfilerLevel.Minimal))
+			using (MessageLogger.Start(error, true, ProfilerLevel.Minimal))
 			{
 				try
 				{
@@ -150,7 +150,7 @@ namespace App.RemoteConnections
         {
             string error = "Error getting remote value";
             
-            if (MessageFormatter.LogWhenErrorIsCatched)
+            if (MessageLogger.LogWhenErrorIsCatched)
             {
                 error += string.Format("(Invoke : {0})", ReflectionUtils.ExtractDelegateMethodName(func));	
             }
@@ -164,7 +164,7 @@ namespace App.RemoteConnections
 			Application.DoEvents();
 			DataSource.Logoff(false);
 
-			using (MessageFormatter.Start(error + " On second try after relog", true, ProfilerLevel.Minimal))
+			using (MessageLogger.Start(error + " On second try after relog", true, ProfilerLevel.Minimal))
 			{
 				T result = func();
 				
