@@ -99,13 +99,11 @@ namespace App.RemoteConnections
 					Comment=comment,
 					ValueData=NSData.FromString(password)
 				};
-				SecStatusCode res2=MonoMac.Security.SecKeyChain.Add(record);
-				return res2==SecStatusCode.Success;
+				return MonoMac.Security.SecKeyChain.Add(record)==SecStatusCode.Success;
 			}
 			record.Account=userName??string.Empty;
 			record.ValueData=NSData.FromString(password);
-			SecStatusCode res3=MonoMac.Security.SecKeyChain.Update(query,record);
-			return res3==SecStatusCode.Success;
+			return MonoMac.Security.SecKeyChain.Update(query,record)==SecStatusCode.Success;
 		}
 
 		private static SecRecord FindRecord(SecRecord query)
